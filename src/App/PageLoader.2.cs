@@ -1,0 +1,68 @@
+using System;
+using System.Net;
+using System.Threading.Tasks;
+
+namespace App
+{
+    internal static partial class PageLoader
+    {
+        /// <summary>
+        /// Loops until a save and export finish, with no retry limit. Every exception is caught, so
+        /// the method only returns after success or the early refusal.
+        /// </summary>
+        internal static async Task SavePageNameAsync(string pageName, IPageLoader source)
+        {
+            if (!ContainsReservedChar(pageName))
+            {
+                source.ShowMessage(StringResources.ReadString(5426));
+                return;
+            }
+            while (true)
+            {
+                try
+                {
+                    // Busy is shown on every attempt but hidden only on the success path.
+                    source.ShowBusy();
+                    // CurrentSession is set only after SaveAsync succeeds, so a failed first save
+                    // reloads the record from the store on the next attempt.
+                    if (CurrentSession == null)
+                    {
+                        DocumentRecord entry = await DocumentRecord.LoadFromStoreAsync();
+                        entry.Description = pageName;
+                        await entry.SaveAsync();
+                        CurrentSession = entry;
+                    }
+                    else
+                    {
+                        CurrentSession.Description = pageName;
+                        await CurrentSession.SaveAsync();
+                    }
+                    CacheState = await ExportRecord.LoadRecordAsync(CurrentSession);
+                    await Task.Delay(EmbeddedData.ReadInt32(3368));
+                    source.HideBusy();
+                    // ClearAsync is not awaited, so the method returns without waiting for it.
+                    _ = ClearAsync(source);
+                    return;
+                }
+                catch (WebException wError)
+                {
+                    await source.ShowMessageDialogAsync(StringResources.ReadString(5590),
+                        ActionUrlBuilder.Combine(StringResources.ReadString(5627), wError.Status.ToString()),
+                        StringResources.ReadString(4329), null, null);
+                }
+                catch (TimeoutException)
+                {
+                    await source.ShowMessageDialogAsync(StringResources.ReadString(5590), StringResources.ReadString(5722),
+                        StringResources.ReadString(4329), null, null);
+                }
+                catch (Exception generalException)
+                {
+                    await ReportErrorAsync(source, generalException);
+                }
+                // Every failure, including the general exception branch, waits before the next
+                // attempt.
+                await Task.Delay(EmbeddedData.ReadInt32(3420));
+            }
+        }
+    }
+}

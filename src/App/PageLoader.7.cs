@@ -1,0 +1,105 @@
+namespace App
+{
+    internal static partial class PageLoader
+    {
+        private partial struct EmptyAsyncStateMachine : System.Runtime.CompilerServices.IAsyncStateMachine
+        {
+            [System.Diagnostics.DebuggerHiddenAttribute]
+            void System.Runtime.CompilerServices.IAsyncStateMachine.SetStateMachine(System.Runtime.CompilerServices.IAsyncStateMachine stateMachine)
+            {
+                Builder.SetStateMachine(stateMachine);
+            }
+        }
+
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
+        private struct ErrorReportStateMachine : System.Runtime.CompilerServices.IAsyncStateMachine
+        {
+            public int State;
+
+            public System.Runtime.CompilerServices.AsyncTaskMethodBuilder Builder;
+
+            public System.Exception Failure;
+
+            public IPageLoader Client;
+
+            private System.Runtime.CompilerServices.TaskAwaiter<string> awaiter;
+
+            void System.Runtime.CompilerServices.IAsyncStateMachine.MoveNext()
+            {
+                int currentState = State;
+                
+                try
+                {
+                    string url;
+                    System.Collections.Generic.Dictionary<string, string> properties;
+                    System.Runtime.CompilerServices.TaskAwaiter<string> pendingAwaiter;
+                    if (currentState != 0)
+                    {
+                        // Failures while building or sending the analytics event are swallowed so
+                        // the server report below still runs.
+                        try
+                        {
+                            properties = new System.Collections.Generic.Dictionary<string, string>();
+                            properties.Add(StringResources.ReadString(272), PageLoader.CurrentSession.Id.ToString());
+                            properties.Add(StringResources.ReadString(6770), Failure.Message);
+                            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(StringResources.ReadString(11857), (System.Collections.Generic.IDictionary<string, string>)properties);
+                        }
+                        catch
+                        {
+                        }
+                        url = StringResources.ReadString(11876);
+                        // The status code is appended only when Failure converts to the opaque
+                        // type; other exceptions are reported without it.
+                        if (OpaqueAsHelper.AsOpaqueType(Failure) != null)
+                        {
+                            url = ActionUrlBuilder.AppendParameter(url, string.Format(StringResources.ReadString(12016), (object)(int)OpaqueAsHelper.AsOpaqueType(Failure).StatusCode));
+                        }
+                        pendingAwaiter = Client.SendAsync(StringResources.ReadString(12051), url, StringResources.ReadString(4329), "", "").GetAwaiter();
+                        // If the send has already completed, execution falls through to GetResult
+                        // without suspending.
+                        if (!pendingAwaiter.IsCompleted)
+                        {
+                            // The state is stored before AwaitUnsafeOnCompleted, because the
+                            // continuation may run MoveNext again at once and has to find the
+                            // saved awaiter and state.
+                            int nextState = EmbeddedData.ReadInt32(5476);
+                            currentState = nextState;
+                            State = nextState;
+                            awaiter = pendingAwaiter;
+                            // The struct is passed by ref so the builder can box this state
+                            // machine and resume it later.
+                            Builder.AwaitUnsafeOnCompleted<System.Runtime.CompilerServices.TaskAwaiter<string>, PageLoader.ErrorReportStateMachine>(ref pendingAwaiter, ref this);
+                            return;
+                        }
+                    }
+                    else
+                    {
+                        pendingAwaiter = awaiter;
+                        // The field is cleared after copying so the finished awaiter is not kept
+                        // alive by the machine.
+                        StringAwaiterHelper.Clear(ref awaiter);
+                        int resumedState = EmbeddedData.ReadInt32(5480);
+                        currentState = resumedState;
+                        State = resumedState;
+                    }
+                    string response = pendingAwaiter.GetResult();
+                }
+                catch (System.Exception exception)
+                {
+                    State = EmbeddedData.ReadInt32(5484);
+                    Builder.SetException(exception);
+                    return;
+                }
+
+                State = EmbeddedData.ReadInt32(5488);
+                Builder.SetResult();
+            }
+
+            [System.Diagnostics.DebuggerHiddenAttribute]
+            void System.Runtime.CompilerServices.IAsyncStateMachine.SetStateMachine(System.Runtime.CompilerServices.IAsyncStateMachine stateMachine)
+            {
+                Builder.SetStateMachine(stateMachine);
+            }
+        }
+    }
+}
