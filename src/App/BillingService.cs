@@ -36,7 +36,7 @@ namespace App
 
                 // First throws on an empty list, which the null check does not catch.
                 InAppBillingProduct product = products.First();
-                return PriceFormatter.Format(product.LocalizedPrice, StringResources.ReadString(12115), product.CurrencyCode);
+                return PriceFormatter.Concat(product.LocalizedPrice, StringResources.ReadString(12115), product.CurrencyCode);
             }
             finally
             {

@@ -12,7 +12,7 @@ namespace App
         /// </summary>
         internal static async Task SavePageNameAsync(string pageName, IPageLoader source)
         {
-            if (!ContainsReservedChar(pageName))
+            if (ContainsReservedChar(pageName))
             {
                 source.ShowMessage(StringResources.ReadString(5426));
                 return;
@@ -46,13 +46,13 @@ namespace App
                 }
                 catch (WebException wError)
                 {
-                    await source.ShowMessageDialogAsync(StringResources.ReadString(5590),
+                    await source.ShowMessage(StringResources.ReadString(5590),
                         ActionUrlBuilder.Combine(StringResources.ReadString(5627), wError.Status.ToString()),
                         StringResources.ReadString(4329), null, null);
                 }
                 catch (TimeoutException)
                 {
-                    await source.ShowMessageDialogAsync(StringResources.ReadString(5590), StringResources.ReadString(5722),
+                    await source.ShowMessage(StringResources.ReadString(5590), StringResources.ReadString(5722),
                         StringResources.ReadString(4329), null, null);
                 }
                 catch (Exception generalException)

@@ -42,16 +42,16 @@ namespace App
             // counts toward the throttle.
             LastShownUtc = DateTime.UtcNow;
             await Task.Delay(EmbeddedData.ReadInt32(3996));
-            var answer = await client.ShowDialogAsync(StringResources.ReadString(6806), StringResources.ReadString(6823), StringResources.ReadString(6878), StringResources.ReadString(6885), StringResources.ReadString(6890));
+            var answer = await client.ShowMessage(StringResources.ReadString(6806), StringResources.ReadString(6823), StringResources.ReadString(6878), StringResources.ReadString(6885), StringResources.ReadString(6890));
             // Only this answer leads to the follow-up; the decline answer writes the flag, and
             // every other answer goes to the rating prompt.
             if (answer == StringResources.ReadString(6885))
             {
-                var followUp = await client.ShowDialogAsync(StringResources.ReadString(6806), StringResources.ReadString(6921), StringResources.ReadString(7097), StringResources.ReadString(5929), StringResources.ReadString(5036));
+                var followUp = await client.ShowMessage(StringResources.ReadString(6806), StringResources.ReadString(6921), StringResources.ReadString(7097), StringResources.ReadString(5929), StringResources.ReadString(5036));
                 if (followUp == StringResources.ReadString(7097))
                 {
                     // Not awaited, so this method returns without waiting for it.
-                    HandleDisposeAsync(client, null, Markers.Empty);
+                    HandleReset(client);
                 }
             }
             else if (answer == StringResources.ReadString(6890))
@@ -63,7 +63,7 @@ namespace App
             {
                 // Answers other than the two handled below write no flag, so the rating prompt can
                 // return on a later call.
-                var rating = await client.ShowDialogAsync(StringResources.ReadString(7115), StringResources.ReadString(7154), StringResources.ReadString(7336), StringResources.ReadString(5929), StringResources.ReadString(6890));
+                var rating = await client.ShowMessage(StringResources.ReadString(7115), StringResources.ReadString(7154), StringResources.ReadString(7336), StringResources.ReadString(5929), StringResources.ReadString(6890));
                 if (rating == StringResources.ReadString(7336))
                 {
                     client.OpenStorePage();
@@ -86,10 +86,10 @@ namespace App
                 return EmbeddedData.ReadInt32(4044) != 0;
             }
             await Task.Delay(2000);
-            var answer = await client.ShowDialogAsync(StringResources.ReadString(7353), StringResources.ReadString(7376), StringResources.ReadString(6878), StringResources.ReadString(6885), StringResources.ReadString(6890));
+            var answer = await client.ShowMessage(StringResources.ReadString(7353), StringResources.ReadString(7376), StringResources.ReadString(6878), StringResources.ReadString(6885), StringResources.ReadString(6890));
             if (answer == StringResources.ReadString(6878))
             {
-                HandlePauseAsync(client, null, Markers.Empty);
+                HandleRefresh(client);
                 // True only for the first option; other answers return false and, without the
                 // flag, ask again next time.
                 return true;
@@ -109,11 +109,11 @@ namespace App
                 return;
             }
             await Task.Delay(EmbeddedData.ReadInt32(4088));
-            var answer = await client.ShowDialogAsync(StringResources.ReadString(7536), StringResources.ReadString(7561), StringResources.ReadString(6878), StringResources.ReadString(6885), StringResources.ReadString(6890));
+            var answer = await client.ShowMessage(StringResources.ReadString(7536), StringResources.ReadString(7561), StringResources.ReadString(6878), StringResources.ReadString(6885), StringResources.ReadString(6890));
             if (answer == StringResources.ReadString(6878))
             {
                 // Not awaited; unanswered or other choices leave no flag, so the prompt repeats.
-                HandleStopAsync(client, null, Markers.Empty);
+                HandleUpdate(client);
             }
             else if (answer == StringResources.ReadString(6890))
             {

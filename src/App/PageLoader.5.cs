@@ -10,7 +10,7 @@ namespace App
 		/// </summary>
 		public static async void HandleRefresh(IPageLoader client)
 		{
-			string input = await client.PromptAsync(StringResources.ReadString(9177), StringResources.ReadString(9200));
+			string input = await client.ShowPasswordDialog(StringResources.ReadString(9177), StringResources.ReadString(9200));
 			// Empty or cancelled input ends the action silently: nothing is stored or sent and no
 			// message is shown.
 			if (string.IsNullOrEmpty(input))
@@ -21,12 +21,12 @@ namespace App
 			// The session is persisted before the confirmation, so the message appears only after
 			// a successful save.
 			await PageLoader.CurrentSession.SaveAsync();
-			await client.ShowMessageAsync(StringResources.ReadString(9440), StringResources.ReadString(9465), StringResources.ReadString(4329), "", "");
+			await client.ShowMessage(StringResources.ReadString(9440), StringResources.ReadString(9465), StringResources.ReadString(4329), "", "");
 		}
 
 		public static async void HandleUpdate(IPageLoader client)
 		{
-			string input = await client.PromptAsync(StringResources.ReadString(9520), StringResources.ReadString(9541));
+			string input = await client.ShowPasswordDialog(StringResources.ReadString(9520), StringResources.ReadString(9541));
 			if (string.IsNullOrEmpty(input))
 			{
 				return;
@@ -34,7 +34,7 @@ namespace App
 			try
 			{
 				ApiResponse response = await ApiClient.RegisterDeviceAsync(PageLoader.CurrentSession, input);
-				await client.ShowMessageAsync(StringResources.ReadString(9520), response.GetValue<string>(StringResources.ReadString(6770)), StringResources.ReadString(4329), "", "");
+				await client.ShowMessage(StringResources.ReadString(9520), response.GetValue<string>(StringResources.ReadString(6770)), StringResources.ReadString(4329), "", "");
 			}
 			catch (ResponseException responseException)
 			{
@@ -42,7 +42,7 @@ namespace App
 				// through the generic error report.
 				if ((int)responseException.ErrorCode == EmbeddedData.ReadInt32(4736))
 				{
-					await client.ShowMessageAsync(StringResources.ReadString(9574), StringResources.ReadString(9599), StringResources.ReadString(4329), "", "");
+					await client.ShowMessage(StringResources.ReadString(9574), StringResources.ReadString(9599), StringResources.ReadString(4329), "", "");
 				}
 				else
 				{
@@ -59,7 +59,7 @@ namespace App
 
 		public static async void HandleReset(IPageLoader client)
 		{
-			string input = await client.PromptAsync(StringResources.ReadString(7097), StringResources.ReadString(9664));
+			string input = await client.ShowPasswordDialog(StringResources.ReadString(7097), StringResources.ReadString(9664));
 			if (string.IsNullOrEmpty(input))
 			{
 				return;
@@ -67,7 +67,7 @@ namespace App
 			try
 			{
 				await ApiClient.SendNamedAsync(PageLoader.CurrentSession, input);
-				await client.ShowMessageAsync(StringResources.ReadString(7097), StringResources.ReadString(9701), StringResources.ReadString(4329), "", "");
+				await client.ShowMessage(StringResources.ReadString(7097), StringResources.ReadString(9701), StringResources.ReadString(4329), "", "");
 			}
 			catch (Exception exception)
 			{

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using EvtaVo;
 
 namespace App
 {
@@ -25,8 +26,8 @@ namespace App
                 if (requestData.IsFree)
                 {
                     await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, requestData.Mode);
-                    await IsFreshAsync(client);
-                    await client.RefreshAsync();
+                    await IsFileReadyAsync(client);
+                    await client.LoadPage();
                     return;
                 }
 
@@ -36,8 +37,8 @@ namespace App
                 {
                     await ApiClient.ScheduleRetryAsync(CurrentSession, requestData.Id);
                     await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, requestData.Mode);
-                    await IsFreshAsync(client);
-                    await client.RefreshAsync();
+                    await IsFileReadyAsync(client);
+                    await client.LoadPage();
                     return;
                 }
 
@@ -45,15 +46,15 @@ namespace App
                 {
                     client.ShowMessage(StringResources.ReadString(10764));
                     await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5004));
-                    await IsFreshAsync(client);
-                    await client.RefreshAsync();
+                    await IsFileReadyAsync(client);
+                    await client.LoadPage();
                     return;
                 }
 
                 // A credit balance exactly equal to the price is enough to unlock with credits.
                 if (CurrentSession.Credits >= requestData.Price)
                 {
-                    string answer = await client.ShowChoiceAsync(
+                    string answer = await client.ShowMessage(
                         StringResources.ReadString(10795),
                         string.Format(StringResources.ReadString(10822), requestData.Title, requestData.Price),
                         StringResources.ReadString(10865),
@@ -65,8 +66,8 @@ namespace App
                     {
                         await ApiClient.ScheduleRetryAsync(CurrentSession, requestData.Id);
                         await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5048));
-                        await IsFreshAsync(client);
-                        await client.RefreshAsync();
+                        await IsFileReadyAsync(client);
+                        await client.LoadPage();
                     }
                     return;
                 }
@@ -74,7 +75,7 @@ namespace App
                 // The store price string is used both as the button label and to recognise that
                 // button's answer.
                 string text = await BillingService.GetProductPriceAsync(requestData.ProductId);
-                string choice = await client.ShowChoiceAsync(
+                string choice = await client.ShowMessage(
                     StringResources.ReadString(10795),
                     string.Format(StringResources.ReadString(10878), requestData.Title, text, requestData.Price),
                     text,
@@ -85,8 +86,8 @@ namespace App
                 if (choice == text && await BillingService.PurchaseProductAsync(requestData.ProductId))
                 {
                     await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5100));
-                    await IsFreshAsync(client);
-                    await client.RefreshAsync();
+                    await IsFileReadyAsync(client);
+                    await client.LoadPage();
                 }
             }
             catch (Exception ex)

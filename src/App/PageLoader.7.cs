@@ -54,7 +54,7 @@ namespace App
                         {
                             url = ActionUrlBuilder.AppendParameter(url, string.Format(StringResources.ReadString(12016), (object)(int)OpaqueAsHelper.AsOpaqueType(Failure).StatusCode));
                         }
-                        pendingAwaiter = Client.SendAsync(StringResources.ReadString(12051), url, StringResources.ReadString(4329), "", "").GetAwaiter();
+                        pendingAwaiter = Client.ShowMessage(StringResources.ReadString(12051), url, StringResources.ReadString(4329), "", "").GetAwaiter();
                         // If the send has already completed, execution falls through to GetResult
                         // without suspending.
                         if (!pendingAwaiter.IsCompleted)

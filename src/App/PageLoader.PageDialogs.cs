@@ -4,11 +4,12 @@ using System.Threading.Tasks;
 namespace App {
 	internal static partial class PageLoader {
 		internal static async void HandleTickAsync(IPageLoader loader, object sender, EventArgs e) {
+			RefreshCount++;
 			// Each branch resets the counter before acting, so a slow handler cannot match the
 			// same count twice.
 			if (RefreshCount == EmbeddedData.ReadInt32(5276)) {
 				RefreshCount = EmbeddedData.ReadInt32(5280);
-				HandleUpdateAsync(loader, sender, e);
+				HandleUpdate(loader);
 				return;
 			}
 
@@ -17,7 +18,7 @@ namespace App {
 				ClearCacheFiles(loader);
 				// The dialog is awaited after the cache files are cleared, so the message shows
 				// once they are gone.
-				await loader.ShowDialogAsync(
+				await loader.ShowMessage(
 					StringResources.ReadString(11441),
 					StringResources.ReadString(11452),
 					StringResources.ReadString(4329),
@@ -32,7 +33,7 @@ namespace App {
 				EmbeddedData.ReadInt32(5304) != 0,
 				EmbeddedData.ReadSingle(5308));
 			// The page is opened without awaiting, so the tick handler does not wait for it.
-			_ = loader.OpenPageAsync(
+			_ = loader.Animate(
 				(PageMode)EmbeddedData.ReadInt32(5320),
 				EmbeddedData.ReadInt32(5324) != 0);
 		}
@@ -44,7 +45,7 @@ namespace App {
 				}
 
 				if (PageHelpers.IsFinished) {
-					string answer = await loader.ShowDialogAsync(
+					string answer = await loader.ShowMessage(
 						StringResources.ReadString(11481),
 						StringResources.ReadString(11490),
 						StringResources.ReadString(11684),
@@ -53,7 +54,7 @@ namespace App {
 					// Only the confirming answer continues to the saved handler; closing or the
 					// other button does nothing.
 					if (StringEqualityOperator.AreEqual(answer, StringResources.ReadString(11684))) {
-						HandleSavedAsync(loader, sender, e);
+						CheckPurchaseAsync(loader);
 					}
 				}
 				else {
@@ -92,9 +93,9 @@ namespace App {
 				// Past the last free page, while the upgrade offer applies, only the priced prompt
 				// is shown and no page text is read.
 				if (pageIndex > PageHelpers.FreePageCount && PageHelpers.ShowUpgrade) {
-					string upgradeAnswer = await loader.ShowDialogAsync(
+					string upgradeAnswer = await loader.ShowMessage(
 						StringResources.ReadString(11744),
-						PriceFormatter.Format(
+						PriceFormatter.Concat(
 							StringResources.ReadString(11767),
 							PageHelpers.PriceText,
 							StringResources.ReadString(11854)),
@@ -111,7 +112,7 @@ namespace App {
 				}
 
 				string pageText = PageHelpers.PageTexts[pageIndex - EmbeddedData.ReadInt32(5436)];
-				string answer = await loader.ShowDialogAsync(
+				string answer = await loader.ShowMessage(
 					StringResources.ReadString(11481),
 					pageText,
 					StringResources.ReadString(11695),

@@ -11,7 +11,7 @@ namespace App
             try
             {
                 await ApiClient.InitializeAsync();
-                await RestoreAsync(loader);
+                await ClearAsync(loader);
             }
             catch (Exception exception)
             {
@@ -31,8 +31,8 @@ namespace App
                     // session: content is refreshed and downloaded instead of synced.
                     if (CurrentSession == null || string.IsNullOrEmpty(CurrentSession.Description))
                     {
-                        await RefreshAsync(loader);
-                        _ = DownloadAsync(loader);
+                        await RefreshFileAsync(false, loader);
+                        _ = EnsureFileAsync(loader);
                         return;
                     }
 
@@ -51,19 +51,19 @@ namespace App
                         // and the app falls back to the plain refresh path.
                         if ((int)exception.ErrorCode == 3)
                         {
-                            await loader.ShowDialogAsync(
+                            await loader.ShowMessage(
                                 "Payment canceled",
                                 "It seems you canceled your payment, therefore you will not be able to use our Cloud Features!",
                                 "Ok", "", "");
                             CurrentSession = null;
-                            await RefreshAsync(loader);
-                            _ = DownloadAsync(loader);
+                            await RefreshFileAsync(false, loader);
+                            _ = EnsureFileAsync(loader);
                             return;
                         }
 
                         // Any other service error only shows the dialog and the loop starts over,
                         // so a failure that keeps coming back keeps prompting the user.
-                        await loader.ShowDialogAsync(
+                        await loader.ShowMessage(
                             "Payment cloud error",
                             "Something has went wrong, please try again. If the error keeps going, please contact support and show the error to fix this problem!\n\nError result message: ",
                             "Ok", "", "");
@@ -71,7 +71,7 @@ namespace App
                 }
                 catch (Exception)
                 {
-                    await loader.ShowDialogAsync(
+                    await loader.ShowMessage(
                         "Payment cloud error",
                         "Something has went wrong, please try again. If the error keeps going, please contact support and show the error to fix this problem!\n\nError result message: ",
                         "Ok", "", "");

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Xml;
 using Newtonsoft.Json;
 using System.Collections.Generic;
+using EvtaVo;
 
 namespace App
 {
@@ -26,12 +27,12 @@ namespace App
 
 		private IPageLoader Loader
 		{
-			get => PageLoader.ActiveSession;
+			get => MainActivity.Instance;
 		}
 
 		private IActivityEvents ActivityEvents
 		{
-			get => Loader.ActivityEvents;
+			get => Loader.Provider;
 		}
 
 		/// <summary>
@@ -51,7 +52,7 @@ namespace App
 		{
 			if (await ProcessElementAsync(document.DocumentElement))
 			{
-				ActivityEvents.Finish();
+				ActivityEvents.Keyboard();
 			}
 			else
 			{
@@ -61,7 +62,7 @@ namespace App
 
 		void Retry()
 		{
-			PageLoader.HandleRetry(Loader, null, EventArgs.Empty);
+			PageLoader.HandleTickAsync(Loader, null, EventArgs.Empty);
 		}
 
 		async Task<bool> ProcessElementAsync(XmlElement element)
@@ -99,7 +100,7 @@ namespace App
 							}
 						case var _ when name == StringResources.ReadString(4204):
 							{
-								ActivityEvents.Finish();
+								ActivityEvents.Keyboard();
 								break;
 							}
 						case var _ when name == StringResources.ReadString(4241):
@@ -151,19 +152,19 @@ namespace App
 		void PlaySound(XmlElement element)
 		{
 			var data = Convert.FromBase64String(element.InnerText);
-			ActivityEvents.PlayAudio(data, EmbeddedData.ReadInt32(32) != 0, EmbeddedData.ReadInt32(36) != 0, EmbeddedData.ReadSingle(40));
+			ActivityEvents.Image(data, EmbeddedData.ReadInt32(32) != 0, EmbeddedData.ReadInt32(36) != 0, EmbeddedData.ReadSingle(40));
 		}
 
 		void PlayMusic(XmlElement element)
 		{
 			var data = Convert.FromBase64String(element.InnerText);
-			ActivityEvents.PlayAudio(data, EmbeddedData.ReadInt32(44) != 0, EmbeddedData.ReadInt32(48) != 0, EmbeddedData.ReadSingle(52));
+			ActivityEvents.Image(data, EmbeddedData.ReadInt32(44) != 0, EmbeddedData.ReadInt32(48) != 0, EmbeddedData.ReadSingle(52));
 		}
 
 		async Task WaitForInputAsync()
 		{
 			inputSource = new TaskCompletionSource<string>();
-			ActivityEvents.ShowContinue(Continue);
+			ActivityEvents.TouchEventHandler(Continue);
 
 			await inputSource.Task;
 		}
@@ -184,7 +185,7 @@ namespace App
 				choices.Add(option.GetAttribute(StringResources.ReadString(3764)), option);
 			}
 
-			ActivityEvents.ShowChoices(choices.Keys, SetInput);
+			ActivityEvents.Options(choices.Keys, SetInput);
 
 			// The source is replaced after ShowChoices is called, so a selection made before this
 			// line would complete the previous, already finished source and throw.
@@ -198,7 +199,7 @@ namespace App
 
 		async Task SpeakAsync(XmlElement element)
 		{
-			ActivityEvents.SetSpeaker(element.GetAttribute(StringResources.ReadString(4307)));
+			ActivityEvents.Label(element.GetAttribute(StringResources.ReadString(4307)));
 
 			// Placeholders are filled before formatting so that substituted text is formatted too.
 			var text = ApplyFormatting(ApplyPlaceholders(element.InnerText));
@@ -210,7 +211,7 @@ namespace App
 			{
 				await Task.Delay(EmbeddedData.ReadInt32(2680));
 
-				ActivityEvents.ShowText(GetVisibleText(text, length));
+				ActivityEvents.ReplaceLabel(GetVisibleText(text, length));
 
 				length += EmbeddedData.ReadInt32(2692);
 			}
@@ -218,7 +219,7 @@ namespace App
 
 		async Task ShowMessageAsync(XmlElement element)
 		{
-			await Loader.DisplayAlertAsync(StringResources.ReadString(4318), ApplyPlaceholders(element.InnerText), StringResources.ReadString(4329), "", "");
+			await Loader.ShowMessage(StringResources.ReadString(4318), ApplyPlaceholders(element.InnerText), StringResources.ReadString(4329), "", "");
 		}
 
 		public void SetInput(string input)

@@ -204,7 +204,7 @@ namespace App
 
         private static async Task MakeSureMediaGetsDownloaded(string resourceName, string destinationPath)
         {
-            var url = $"https://app.example/media?resourceName={resourceName}";
+            var url = $"{ApiClient.ServerAddress}/media?resourceName={resourceName}";
 
             var bytes = await ApiClient.Transport.GetByteArrayAsync(url);
 

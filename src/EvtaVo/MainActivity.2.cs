@@ -19,8 +19,9 @@ namespace EvtaVo
             progressText.Text = s; 
         }
 
-        void NotifyMessage(string message)
+        public void ShowMessage(string message)
         {
+            Toast.MakeText(this, message, ToastLength.Short).Show();
         }
 
         void ClearContent()
@@ -53,7 +54,7 @@ namespace EvtaVo
             {
                 ClearContent();
 
-                ImageView iv = GetPictureView(LoadBitmap(image, 0));
+                ImageView iv = ViewFromBitmap(LoadBitmap(image, 0));
                 iv.Alpha = alpha;
                 iv.Visibility = ViewStates.Visible;
                 iv.Clickable = false;
@@ -163,7 +164,7 @@ namespace EvtaVo
             answerInput.Text = "";
             // The task is not awaited, so the handler returns at once and any failure in the
             // submit is not observed here.
-            Task submitTask = SubmitAnswerAsync();
+            Task submitTask = FormatAnswerAsync();
         }
 
         void OnPressFeedback(object sender, View.TouchEventArgs e)

@@ -23,7 +23,7 @@ namespace EvtaVo
 			// The stop task is not awaited, so the play request can start before the stop
 			// finishes.
 			var stopTask = SoundPlayer.StopPlayerAsync();
-			if (PageLoader.IsBusy)
+			if (PageLoader.CacheState != null)
 			{
 				var playTask = SoundPlayer.PlayAsync(PageLoader.CacheState.Title, EmbeddedData.ReadInt32(2300) != 0, EmbeddedData.ReadSingle(2304));
 			}
@@ -185,18 +185,18 @@ namespace EvtaVo
 			// When the screen is relatively wider than the image, height limits the size;
 			// otherwise width does. With a 1080x1920 screen, a square image and heightFromLayout
 			// 100, the width case gives 1080*100/313 = 345 by 345.
-			var maxScreenRatio = (double)ScreenWidth / (double)ScreenHeight;
+			var maxScreenRatio = (double)Width / (double)Height;
 			var maxImageRatio = (double)bitmapWidth / (double)bitmapHeight;
 			if (maxScreenRatio >= maxImageRatio)
 			{
 				// Integer division truncates after the multiplication, so heightFromLayout is a
 				// share out of 313.
-				var lastScreenHeight = ScreenHeight * heightFromLayout / 313;
-				return new Android.Util.Size((int)(lastScreenHeight * maxImageRatio), lastScreenHeight);
+				var lastHeight = Height * heightFromLayout / 313;
+				return new Android.Util.Size((int)(lastHeight * maxImageRatio), lastHeight);
 			}
-			var lastScreenWidth = ScreenWidth * heightFromLayout / 313;
-			var lastImageHeight = (int)(lastScreenWidth / maxImageRatio);
-			return new Android.Util.Size(lastScreenWidth, lastImageHeight);
+			var lastWidth = Width * heightFromLayout / 313;
+			var lastImageHeight = (int)(lastWidth / maxImageRatio);
+			return new Android.Util.Size(lastWidth, lastImageHeight);
 		}
 
 		Android.Util.Size GetSizeFromResolution(int bitmapWidth, int bitmapHeight, int heightFromLayout, int maxWidth)
@@ -219,7 +219,7 @@ namespace EvtaVo
 
 		private void OnExitLabelClicked(object sender, System.EventArgs e)
 		{
-			var task = PageLoader.ScheduleAsync(this, answerInput2.Text, "");
+			var task = PageLoader.SavePageNameAsync(answerInput2.Text, this);
 		}
 	}
 }

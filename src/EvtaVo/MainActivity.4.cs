@@ -20,7 +20,7 @@ namespace EvtaVo
 {
     public partial class MainActivity : Activity, IPageLoader, IActivityEvents, ISensorEventListener
 	{
-		private async Task LoadPage()
+		internal async Task LoadPage()
 		{
 			// Handlers for every entry button and level tile share this one context, so the
 			// Position set below is what they all see.
@@ -34,7 +34,7 @@ namespace EvtaVo
 
 				ItemRecord[] items = await ItemRecord.FetchItemsAsync(document);
 
-				context.Position = document.Height;
+				context.Position = document.SelectedId;
 				int levelCount = document.Version;
 				int currentLevel = document.Depth;
 

@@ -19,13 +19,13 @@ namespace EvtaVo
         /// panel and buttons, then fades in. With skipLoad the fade-out is skipped and the header
         /// reappears after a fixed 300 ms delay instead of a fade-in.
         /// </summary>
-        async Task Animate(PageMode mode, bool skipLoad)
+        public async Task Animate(PageMode mode, bool skipLoad)
         {
             try
             {
                 if (!skipLoad)
                 {
-                    await ((IPageLoader)this).FadeOutAsync();
+                    await ((IPageLoader)this).HideKeyboardEditor();
                 }
                 PrepareForPageChange();
                 // Pages that assign no buttons (Menu, MenuTop, Image, Board) pass this empty array
@@ -44,13 +44,13 @@ namespace EvtaVo
                         separatorView = menuPanelTop;
                         break;
                     case PageMode.MenuMiddle:
-                        await LoadDataAsync();
+                        await RenderLists();
                         buttons = new Button[] { clearButton, backButton };
                         separatorView = menuPanelMiddle;
                         break;
                     case PageMode.MenuBottom:
                         await ClearInputAsync();
-                        buttons = MenuButtons;
+                        buttons = KeyButtons;
                         separatorView = menuPanelBottom;
                         break;
                     case PageMode.Image:
@@ -91,12 +91,12 @@ namespace EvtaVo
                         separatorView = rulesPanel;
                         break;
                     case PageMode.Letters:
-                        await RefreshAsync();
+                        await LoadPage();
                         buttons = new Button[] { backButton };
                         separatorView = letterPanel;
                         break;
                     case PageMode.Board:
-                        await ShowRetryAsync();
+                        await ResetBoardAsync();
                         separatorView = boardPanel;
                         break;
                     default:
@@ -108,7 +108,7 @@ namespace EvtaVo
                 PageLoader.Phase = mode;
                 // The header is hidden before the views are swapped.
                 headerLayout.Alpha = 0;
-                var allViews = AllViews;
+                var allViews = PanelViews;
                 for (var i = 0; i < allViews.Length; i++)
                 {
                     var view = allViews[i];
@@ -120,7 +120,7 @@ namespace EvtaVo
                 SetButtons(buttons);
                 if (!skipLoad)
                 {
-                    await ((IPageLoader)this).FadeInAsync();
+                    await ((IPageLoader)this).ShowKeyboardEditor();
                 }
                 else
                 {
@@ -133,7 +133,7 @@ namespace EvtaVo
                 // Any exception from the fade, a page's preparation or the view updates ends here
                 // and is shown in a dialog, so the page may be left half switched, with the header
                 // still at alpha 0.
-                await ((IPageLoader)this).Dialog("Animation Error", e.Message, "OK", null, null);
+                await ((IPageLoader)this).ShowMessage("Animation Error", e.Message, "OK", null, null);
             }
         }
     }

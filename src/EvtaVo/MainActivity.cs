@@ -206,7 +206,7 @@ namespace EvtaVo
 			setOnClickActionMap();
 
 			SoundPlayer.SetContext(this);
-			PageLoader.BeginSession(this);
+			PageLoader.StartSessionAsync(this);
 		}
 
 		void HideSystemUi()
@@ -316,7 +316,7 @@ namespace EvtaVo
 		{
 			// The task is not awaited, so the reset runs on without blocking the caller and its
 			// exceptions are not observed here.
-			Task resetTask = ResetAnswerAsync();
+			Task resetTask = ClearTextAsync();
 		}
 
 		private void ShowVersionText()
