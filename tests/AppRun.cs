@@ -1,0 +1,120 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Android.App;
+using App;
+using EvtaVo.Server;
+using Newtonsoft.Json;
+using Plugin.InAppBilling;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace EvtaVo.Tests
+{
+    /// <summary>
+    /// The app on the console host, as examples/Start runs it: the server stand-in on 127.0.0.1,
+    /// the app's server setting pointed at it, and a home folder of its own.
+    /// </summary>
+    sealed class AppRun : IDisposable
+    {
+        public readonly StandInServer Server = new StandInServer();
+        public readonly string Home = Path.Combine(Path.GetTempPath(), "evtavo-" + Guid.NewGuid().ToString("N"));
+        readonly StringWriter output = new StringWriter();
+        ConsoleHost host;
+
+        public AppRun()
+        {
+            Directory.CreateDirectory(Home);
+            Environment.SetEnvironmentVariable("HOME", Home);
+            Server.Start();
+            Environment.SetEnvironmentVariable("EVTAVO_SERVER", Server.Address);
+            SoundPlayer.StopPlayerAsync().Wait();
+            ConsoleHost.Output = output;
+            InAppBillingImplementation.Reset();
+            PageLoader.CurrentSession = null;
+            PageLoader.CacheState = null;
+            PageLoader.RefreshCount = 0;
+            PageLoader.LastShownUtc = default;
+            PageLoader.PausedUtc = null;
+            PageHelpers.PriceText = null;
+        }
+
+        public string Output => output.ToString();
+
+        /// <summary>
+        /// Marks the three prompts as answered "never", as a former session left them.
+        /// </summary>
+        public AppRun WithoutPrompts()
+        {
+            foreach (string flag in new[] { "rating.flag", "pause-prompt.flag", "stop-prompt.flag" })
+            {
+                File.WriteAllText(Path.Combine(Home, flag), "");
+            }
+            return this;
+        }
+
+        /// <summary>
+        /// A record with a cloud account, held by the server and saved in the app's file; with
+        /// paid, its cloud purchase is verified.
+        /// </summary>
+        public DocumentRecord WithRecord(bool paid = true, int credits = 10)
+        {
+            var record = new DocumentRecord { Id = Guid.NewGuid(), Description = "ada", PlayerName = "Ada" };
+            Server.Records[record.Id] = new ServerRecord { Id = record.Id, Description = record.Description, PlayerName = record.PlayerName, SelectedId = 1, Credits = credits };
+            if (paid)
+            {
+                Server.VerifyPurchase(record.Id, StandInServer.CloudProduct);
+            }
+            File.WriteAllText(Path.Combine(Home, "record.json"), JsonConvert.SerializeObject(record));
+            return record;
+        }
+
+        public AppRun Start()
+        {
+            host = new ConsoleHost(new MainActivity());
+            host.Start();
+            return this;
+        }
+
+        /// <summary>
+        /// Runs the commands and returns what they printed.
+        /// </summary>
+        public string Run(params string[] commands)
+        {
+            int mark = output.GetStringBuilder().Length;
+            foreach (string command in commands)
+            {
+                host.Execute(command);
+            }
+            return output.ToString().Substring(mark);
+        }
+
+        /// <summary>
+        /// Lets the app run until it prints the expected text; returns all it printed meanwhile.
+        /// </summary>
+        public string WaitFor(string expected, int timeoutMs = 15000)
+        {
+            int mark = output.GetStringBuilder().Length;
+            var clock = Stopwatch.StartNew();
+            while (!output.ToString().Substring(mark).Contains(expected))
+            {
+                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "no \"" + expected + "\" in:\n" + output.ToString().Substring(mark));
+                host.Execute("wait 50");
+            }
+            return output.ToString().Substring(mark);
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+            try
+            {
+                Directory.Delete(Home, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
