@@ -20,12 +20,14 @@ namespace EvtaVo.Tests
     {
         public readonly StandInServer Server = new StandInServer();
         public readonly string Home = Path.Combine(Path.GetTempPath(), "evtavo-" + Guid.NewGuid().ToString("N"));
+        /// <summary>The app's files folder (Personal) under that home.</summary>
+        public string Files => Path.Combine(Home, "Documents");
         readonly StringWriter output = new StringWriter();
         ConsoleHost host;
 
         public AppRun()
         {
-            Directory.CreateDirectory(Home);
+            Directory.CreateDirectory(Files);
             Environment.SetEnvironmentVariable("HOME", Home);
             Server.Start();
             Environment.SetEnvironmentVariable("EVTAVO_SERVER", Server.Address);
@@ -49,7 +51,7 @@ namespace EvtaVo.Tests
         {
             foreach (string flag in new[] { "rating.flag", "pause-prompt.flag", "stop-prompt.flag" })
             {
-                File.WriteAllText(Path.Combine(Home, flag), "");
+                File.WriteAllText(Path.Combine(Files, flag), "");
             }
             return this;
         }
@@ -66,7 +68,7 @@ namespace EvtaVo.Tests
             {
                 Server.VerifyPurchase(record.Id, StandInServer.CloudProduct);
             }
-            File.WriteAllText(Path.Combine(Home, "record.json"), JsonConvert.SerializeObject(record));
+            File.WriteAllText(Path.Combine(Files, "record.json"), JsonConvert.SerializeObject(record));
             return record;
         }
 
@@ -103,6 +105,19 @@ namespace EvtaVo.Tests
                 host.Execute("wait 50");
             }
             return output.ToString().Substring(mark);
+        }
+
+        /// <summary>
+        /// Lets the app run until the condition holds.
+        /// </summary>
+        public void WaitUntil(Func<bool> condition, int timeoutMs = 15000)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "timed out; printed:\n" + Output);
+                host.Execute("wait 50");
+            }
         }
 
         public void Dispose()

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -58,21 +59,34 @@ namespace App
             return PostAsync("unlock", new JObject { ["Id"] = session.Id, ["ItemId"] = itemId });
         }
 
-        public static async Task<byte[]> FetchBytesAsync(string path)
+        public static Task<byte[]> FetchBytesAsync(string path)
         {
-            return await Transport.GetByteArrayAsync(ServerAddress + "/" + path).WithTimeout(TimeoutMs);
+            return SendAsync(() => Transport.GetByteArrayAsync(ServerAddress + "/" + path));
         }
 
         internal static async Task<ApiResponse> PostAsync(string action, JObject body)
         {
             var content = new StringContent(body.ToString(Formatting.None), Encoding.UTF8, "application/json");
-            HttpResponseMessage reply = await Transport.PostAsync(ServerAddress + "/api/" + action, content).WithTimeout(TimeoutMs);
+            HttpResponseMessage reply = await SendAsync(() => Transport.PostAsync(ServerAddress + "/api/" + action, content));
             string text = await reply.Content.ReadAsStringAsync();
             if (!text.StartsWith("{"))
             {
                 reply.EnsureSuccessStatusCode();
             }
             return new ApiResponse(text);
+        }
+
+        static async Task<T> SendAsync<T>(Func<Task<T>> request)
+        {
+            try
+            {
+                return await request().WithTimeout(TimeoutMs);
+            }
+            catch (HttpRequestException exception) when (exception.StatusCode == null)
+            {
+                // Android's transport reports a connection that fails as a WebException.
+                throw new WebException(exception.Message, exception, WebExceptionStatus.ConnectFailure, null);
+            }
         }
     }
 }

@@ -71,7 +71,7 @@ namespace App
             // ResetBoardAsync: delays and view states
             [8104] = 200, [8116] = 8, [8120] = 0, [8124] = 0, [8128] = 0, [8132] = 200,
             // FormatAnswerAsync: delay and view states
-            [8152] = 100, [8164] = 0, [8168] = 8, [8172] = 0, [8176] = 8, [8180] = 8, [8184] = 0,
+            [8152] = 100, [8164] = 0, [8168] = 0, [8172] = 0, [8176] = 8, [8180] = 8, [8184] = 0,
         };
 
         public static int ReadInt32(int offset) => (int)Table[offset];

@@ -185,6 +185,8 @@ namespace Android.App
 
 		public void Start()
 		{
+			// Android gives every app its files folder; here that is the Personal folder, made on start.
+			Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
 			Loop.Run(() =>
 			{
 				UiLoop.Guard(() => activity.PerformCreate(null));
