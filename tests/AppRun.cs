@@ -24,6 +24,7 @@ namespace EvtaVo.Tests
         public string Files => Path.Combine(Home, "Documents");
         readonly StringWriter output = new StringWriter();
         ConsoleHost host;
+        int consumed;
 
         public AppRun()
         {
@@ -80,6 +81,18 @@ namespace EvtaVo.Tests
         }
 
         /// <summary>
+        /// Starts the app with a paid cloud account and lets the session start to its end.
+        /// </summary>
+        public DocumentRecord StartSession(int credits = 10)
+        {
+            DocumentRecord record = WithRecord(credits: credits);
+            Start();
+            WaitUntil(() => PageLoader.CurrentSession?.Version > 0);
+            Run("wait 400");
+            return record;
+        }
+
+        /// <summary>
         /// Runs the commands and returns what they printed.
         /// </summary>
         public string Run(params string[] commands)
@@ -93,18 +106,25 @@ namespace EvtaVo.Tests
         }
 
         /// <summary>
-        /// Lets the app run until it prints the expected text; returns all it printed meanwhile.
+        /// Lets the app run until it prints the expected text after what an earlier WaitFor
+        /// found; returns all it printed from there.
         /// </summary>
         public string WaitFor(string expected, int timeoutMs = 15000)
         {
-            int mark = output.GetStringBuilder().Length;
-            var clock = Stopwatch.StartNew();
-            while (!output.ToString().Substring(mark).Contains(expected))
-            {
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "no \"" + expected + "\" in:\n" + output.ToString().Substring(mark));
-                host.Execute("wait 50");
-            }
-            return output.ToString().Substring(mark);
+            int start = consumed, index = 0;
+            WaitUntil(() => (index = Output.IndexOf(expected, start)) >= 0, timeoutMs);
+            consumed = index + expected.Length;
+            return Output.Substring(start, consumed - start);
+        }
+
+        /// <summary>
+        /// Lets the app run until its screen shows the expected text; returns that screen.
+        /// </summary>
+        public string WaitForScreen(string expected, int timeoutMs = 15000)
+        {
+            string screen = "";
+            WaitUntil(() => (screen = Run("screen")).Contains(expected), timeoutMs);
+            return screen;
         }
 
         /// <summary>
@@ -115,7 +135,7 @@ namespace EvtaVo.Tests
             var clock = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "timed out; printed:\n" + Output);
+                Assert.True(clock.ElapsedMilliseconds < timeoutMs, "timed out; printed:\n" + Output.Substring(consumed));
                 host.Execute("wait 50");
             }
         }

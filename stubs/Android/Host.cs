@@ -413,6 +413,8 @@ namespace Android.App
 					line.Append(" (checked)");
 				if (view is ImageView image && image.Drawable is BitmapDrawable drawable && drawable.Bitmap != null)
 					line.Append($" [{drawable.Bitmap.Width}x{drawable.Bitmap.Height}]");
+				if (view.BackgroundResource != 0)
+					line.Append(" {").Append(activity.Table.NameOf("drawable", view.BackgroundResource)).Append('}');
 				Print(line.ToString());
 				depth++;
 			}
