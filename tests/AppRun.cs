@@ -142,6 +142,8 @@ namespace EvtaVo.Tests
 
         public void Dispose()
         {
+            // Work still under way (a download holding SoundPlayer's lock) ends before the next run.
+            host?.Execute("wait 300");
             Server.Dispose();
             try
             {

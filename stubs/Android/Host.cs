@@ -353,9 +353,10 @@ namespace Android.App
 					n = given;
 					text = target.Substring(0, space);
 				}
-				var matches = VisibleViews(activity.Window.Decor).OfType<TextView>().ToList();
-				view = matches.Where(t => t.Text == text).Skip(n - 1).FirstOrDefault()
-					?? matches.FirstOrDefault(t => t.Text == target);
+				// A view with no id is found by its text, or by its type (a picture: ImageView).
+				var matches = VisibleViews(activity.Window.Decor).ToList();
+				view = matches.Where(v => (v as TextView)?.Text == text || v.GetType().Name == text).Skip(n - 1).FirstOrDefault()
+					?? matches.OfType<TextView>().FirstOrDefault(t => t.Text == target);
 			}
 			if (view == null)
 				Print("no view " + target);
