@@ -165,11 +165,12 @@ namespace EvtaVo.Server
 
         JObject Device(JObject body)
         {
-            ServerRecord record = Find(body);
+            // A device may be registered before the player has a record.
+            Guid id = ReadId(body) == null ? Guid.Empty : Find(body).Id;
             string code = (string)body["Code"] ?? "";
-            bool taken = DeviceCodes.TryGetValue(code, out Guid holder) && holder != record.Id;
+            bool taken = DeviceCodes.TryGetValue(code, out Guid holder) && holder != id;
             Require(code.Length == 6 && code.All(c => c >= '0' && c <= '9') && !taken, InvalidDeviceCode);
-            DeviceCodes[code] = record.Id;
+            DeviceCodes[code] = id;
             return new JObject { [StringResources.ReadString(6770)] = "Device " + code + " registered" };
         }
 
