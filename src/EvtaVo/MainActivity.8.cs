@@ -155,7 +155,7 @@ namespace EvtaVo
 				view.Click += (sender, e) => _ = Animate(mode, false);
 			}
 			clearButton.Click += OnClearClicked;
-			hintPanel.Click += OnContinueClicked;
+			hintPanel2.Click += OnContinueClicked;
 			submitButton.Click += OnExitLabelClicked;
 			submitButton.Touch += OnPressFeedback;
 			searchButton.Click += ObdefenButtonPressed;
