@@ -102,6 +102,7 @@ namespace EvtaVo.Tests
         public void ContinueOnTheHintPageShowsTheGameButtonsAndPlaysTheMusic()
         {
             using AppRun app = StartWithExport();
+            Assert.Equal(1, app.Server.MediaRequests[PageLoader.CacheState.Title]);
             app.Run("tap More", "wait 300", "tap Solver", "wait 300", "tap Hint");
             app.WaitFor("shown: hintPanel2");
 

@@ -65,7 +65,9 @@ namespace App
         public static async Task<ExportRecord> LoadRecordAsync(DocumentRecord session)
         {
             ApiResponse response = await ApiClient.PostAsync("export", new JObject { ["Id"] = session.Id });
-            return response.Data.ToObject<ExportRecord>();
+            var record = response.Data.ToObject<ExportRecord>();
+            await SoundPlayer.PreloadAsync(record.Title);
+            return record;
         }
     }
 
