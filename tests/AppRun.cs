@@ -40,6 +40,8 @@ namespace EvtaVo.Tests
             PageLoader.RefreshCount = 0;
             PageLoader.LastShownUtc = default;
             PageLoader.PausedUtc = null;
+            // Not yet on a page: Start waits for the session to open its first one.
+            PageLoader.Phase = PageMode.Board;
             PageHelpers.PriceText = null;
         }
 
@@ -77,6 +79,8 @@ namespace EvtaVo.Tests
         {
             host = new ConsoleHost(new MainActivity());
             host.Start();
+            WaitUntil(() => PageLoader.Phase == PageMode.Menu);
+            Run("wait 100");
             return this;
         }
 
@@ -90,6 +94,15 @@ namespace EvtaVo.Tests
             WaitUntil(() => PageLoader.CurrentSession?.Version > 0);
             Run("wait 400");
             return record;
+        }
+
+        /// <summary>
+        /// Opens the Levels page from the menu and waits for its items, the first one selected.
+        /// </summary>
+        public void OpenLevels()
+        {
+            Run("tap Levels");
+            WaitForScreen("Button \"Meadows16283\"");
         }
 
         /// <summary>

@@ -38,8 +38,7 @@ namespace EvtaVo.Tests
         {
             using var app = new AppRun().WithoutPrompts();
             DocumentRecord record = app.StartSession();
-            app.Run("tap Levels");
-            app.WaitForScreen("Button \"Meadows16283\"");
+            app.OpenLevels();
 
             Assert.DoesNotContain("progressLayout", app.Run("tap Meadows16283", "wait 300"));
 
@@ -57,8 +56,7 @@ namespace EvtaVo.Tests
         {
             using var app = new AppRun().WithoutPrompts();
             DocumentRecord record = app.StartSession(credits: 10);
-            app.Run("tap Levels");
-            app.WaitForScreen("Button \"Meadows16283\"");
+            app.OpenLevels();
 
             app.Run("tap Castle");
             app.WaitFor("dialog: s10795 | s10822 | [s10865] [s6248]");
@@ -89,8 +87,7 @@ namespace EvtaVo.Tests
         {
             using var app = new AppRun().WithoutPrompts();
             DocumentRecord record = app.StartSession();
-            app.Run("tap Levels");
-            app.WaitForScreen("Button \"Meadows16283\"");
+            app.OpenLevels();
 
             app.Run("tap s16302 2");
             app.WaitFor("shown: imageHolder");

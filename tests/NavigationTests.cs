@@ -16,7 +16,7 @@ namespace EvtaVo.Tests
         static AppRun StartWithExport()
         {
             var app = new AppRun().WithoutPrompts().Start();
-            app.Run("wait 1200", "tap Account");
+            app.Run("tap Account");
             app.WaitFor("keyboard: shown");
             app.Run("type answerInput2 ada", "done answerInput2", "wait 300", "tap submitButton");
             app.WaitFor("shown: menuLayout");
@@ -65,7 +65,7 @@ namespace EvtaVo.Tests
             string[] pages = File.ReadAllText("Resources/values/strings.xml").Split("<item>").Skip(1).Select(item => item.Substring(0, item.IndexOf('<'))).ToArray();
             using (var app = new AppRun().WithoutPrompts().Start())
             {
-                app.Run("wait 1200", "tap Help");
+                app.Run("tap Help");
                 app.WaitFor("dialog: s11481 | " + pages[0] + " | [s11695] [s11725]");
                 app.Run("press s11725");
                 app.WaitFor("dialog: s11481 | " + pages[1] + " | [s11695] [s11725]");
@@ -79,7 +79,7 @@ namespace EvtaVo.Tests
             using (var app = new AppRun().WithoutPrompts().Start())
             {
                 InAppBillingImplementation.AddPurchase(ItemType.Subscription, StandInServer.CloudProduct);
-                app.Run("wait 1200", "tap Help");
+                app.Run("tap Help");
                 app.WaitFor("dialog: s11481 | " + pages[0]);
                 app.Run("press s11725", "wait 100", "press s11725");
                 app.WaitFor("dialog: s11481 | " + pages[2] + " | [s11695]\n");
@@ -119,8 +119,7 @@ namespace EvtaVo.Tests
             using var app = new AppRun().WithoutPrompts();
             DocumentRecord record = app.StartSession();
             app.Server.Scripts.TryRemove((1, 1), out _);
-            app.Run("tap Levels");
-            app.WaitForScreen("Meadows16283");
+            app.OpenLevels();
 
             app.Run("tap s16302 1");
 
@@ -132,7 +131,6 @@ namespace EvtaVo.Tests
         public void RepeatedFailuresReachEachRetryBranch()
         {
             using var app = new AppRun().WithoutPrompts().Start();
-            app.Run("wait 1200");
 
             app.Run("tap Levels");
             app.WaitFor("dialog: s12051 | s11876 | [s4329]");

@@ -115,8 +115,7 @@ namespace EvtaVo.Tests
             using var app = new AppRun().WithoutPrompts();
             File.Delete(Path.Combine(app.Files, "pause-prompt.flag"));
             DocumentRecord record = app.StartSession();
-            app.Run("tap Levels");
-            app.WaitForScreen("Meadows16283");
+            app.OpenLevels();
 
             app.Run("tap Garden");
             app.WaitFor("dialog: s7353 | s7376 | [s6878] [s6885] [s6890]");
@@ -136,7 +135,6 @@ namespace EvtaVo.Tests
         public void HandlersDoNothingWithoutInputAndTellAWrongDeviceCode()
         {
             using var app = new AppRun().WithoutPrompts().Start();
-            app.Run("wait 1200");
             var loader = (IPageLoader)MainActivity.Instance;
 
             MainActivity.Instance.RunOnUiThread(() => PageLoader.HandleUpdate(loader));

@@ -14,8 +14,7 @@ namespace EvtaVo.Tests
                 app.Server.Scripts[(1, 1)] = script;
             }
             app.StartSession();
-            app.Run("tap Levels");
-            app.WaitForScreen("Meadows16283");
+            app.OpenLevels();
             app.Run("tap s16302 1");
             return app;
         }

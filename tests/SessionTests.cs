@@ -67,7 +67,7 @@ namespace EvtaVo.Tests
         public void CloudAccountNameIsRefusedWithAReservedCharAndTakenWithout()
         {
             using var app = new AppRun().WithoutPrompts().Start();
-            app.Run("wait 1200", "tap Account");
+            app.Run("tap Account");
             app.WaitFor("keyboard: shown");
 
             string refused = app.Run("type answerInput2 ada 99", "done answerInput2", "wait 300", "tap submitButton");
@@ -86,7 +86,7 @@ namespace EvtaVo.Tests
         public void CloudAccountNameIsSentAgainAfterAFailedConnection()
         {
             using var app = new AppRun().WithoutPrompts().Start();
-            app.Run("wait 1200", "tap Account");
+            app.Run("tap Account");
             app.WaitFor("keyboard: shown");
             string address = Environment.GetEnvironmentVariable("EVTAVO_SERVER");
             Environment.SetEnvironmentVariable("EVTAVO_SERVER", "http://127.0.0.1:9");
@@ -104,7 +104,6 @@ namespace EvtaVo.Tests
         public void ResumeAfterALongAbsenceStartsTheSessionAgain()
         {
             using var app = new AppRun().WithoutPrompts().Start();
-            app.Run("wait 1200");
             app.WithRecord();
             app.Run("pause", "resume", "wait 1500");
             Assert.Null(PageLoader.CurrentSession);
