@@ -120,7 +120,6 @@ namespace EvtaVo
 
 		public partial class String
 		{
-			public const int app_name = 2131099648;
 			public const int Cancel = 2131099649;
 		}
 	}
