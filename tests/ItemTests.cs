@@ -22,8 +22,7 @@ namespace EvtaVo.Tests
             app.WaitUntil(() => PageLoader.CurrentSession?.Version > 0);
 
             app.Run("wait 400", "tap Levels");
-            app.WaitFor("shown: letterPanel");
-            string screen = app.Run("wait 200", "screen");
+            string screen = app.WaitForScreen("Button \"Meadows16283\"");
 
             Assert.Contains("TextView levelText \"s16220\"", screen);
             Assert.Contains("Button \"Meadows16283\"", screen);

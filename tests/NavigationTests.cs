@@ -18,7 +18,9 @@ namespace EvtaVo.Tests
             var app = new AppRun().WithoutPrompts().Start();
             app.Run("tap Account");
             app.WaitFor("keyboard: shown");
-            app.Run("type answerInput2 ada", "done answerInput2", "wait 300", "tap submitButton");
+            app.Run("type answerInput2 ada", "done answerInput2");
+            app.WaitFor("shown: submitButton");
+            app.Run("tap submitButton");
             app.WaitFor("shown: menuLayout");
             return app;
         }
@@ -43,8 +45,7 @@ namespace EvtaVo.Tests
             {
                 app.Run("tap " + tap);
                 app.WaitFor("shown: " + panel);
-                string screen = app.Run("wait 100", "screen");
-                Assert.Contains((" " + footer).TrimEnd() + "\n", screen.Substring(screen.IndexOf("footer:") + 7));
+                string screen = app.WaitForScreen("footer:" + (" " + footer).TrimEnd() + "\n");
                 Assert.Single(new[] { "menuLayout", "menuPanelMiddle", "menuPanelBottom", "keypadPanel", "rulesPanel", "solverPanel",
                     "hintPanel2", "contentPanel", "resultPanel", "letterPanel", "mainScrollView", "boardPanel" }, name => screen.Contains(" " + name + "\n"));
                 if (panel == "contentPanel")
@@ -103,7 +104,11 @@ namespace EvtaVo.Tests
         {
             using AppRun app = StartWithExport();
             Assert.Equal(1, app.Server.MediaRequests[PageLoader.CacheState.Title]);
-            app.Run("tap More", "wait 300", "tap Solver", "wait 300", "tap Hint");
+            app.Run("tap More");
+            app.WaitFor("shown: menuPanelBottom");
+            app.Run("tap Solver");
+            app.WaitFor("shown: solverPanel");
+            app.Run("tap Hint");
             app.WaitFor("shown: hintPanel2");
 
             app.Run("tap hintPanel2");
@@ -135,8 +140,12 @@ namespace EvtaVo.Tests
             app.Run("tap Levels");
             app.WaitFor("dialog: s12051 | s11876 | [s4329]");
             app.Run("press s4329");
-            app.WaitFor("shown: menuLayout");
+            app.WaitFor("sound: start");
             app.WaitUntil(() => Directory.GetFiles(app.Files, "*.cache").Length == 1);
+            // The retry's menu can come before the failed page's own switch when the sound is
+            // fetched at once; Back then leads to the menu.
+            app.Run("tap Back");
+            app.WaitUntil(() => PageLoader.Phase == PageMode.Menu);
 
             app.Run("tap Levels");
             app.WaitFor("dialog: s12051");

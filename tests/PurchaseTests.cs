@@ -121,7 +121,9 @@ namespace EvtaVo.Tests
             app.WaitFor("dialog: s7353 | s7376 | [s6878] [s6885] [s6890]");
             app.Run("press s6878");
             app.WaitFor("dialog: s9177 | s9200 | (text box)");
-            app.Run("wait 500", "enter blue", "press Cancel");
+            // The item's page loads meanwhile and reads the record; the value is typed after it.
+            app.WaitForScreen("Button \"Gardens16283\"");
+            app.Run("enter blue", "press Cancel");
             app.WaitFor("dialog: s9440 | s9465 | [s4329]");
             Assert.Equal("blue", app.Server.Records[record.Id].Value);
 

@@ -6,6 +6,8 @@ namespace EvtaVo.Tests
 {
     public class SceneTests
     {
+        static int SoundStarts(string output) => output.Split('\n').Count(line => line.StartsWith("sound: start"));
+
         static AppRun PlayLevelOne(string script = null)
         {
             var app = new AppRun().WithoutPrompts();
@@ -33,8 +35,8 @@ namespace EvtaVo.Tests
             string screen = app.WaitForScreen("footer: [Clear]");
 
             Assert.Contains("TextView (label_textView) \"You walk to the river.\"", screen);
-            app.WaitFor("sound: start");
-            app.WaitFor("sound: start");
+            // The chime starts unawaited, so its start may come before or after the message.
+            app.WaitUntil(() => SoundStarts(app.Output) == 2);
             Assert.Equal(1, app.Server.MediaRequests["chime"]);
             Assert.Equal(1, app.Server.MediaRequests["bell"]);
             Assert.False(app.Server.MediaRequests.ContainsKey("door"));
@@ -60,10 +62,9 @@ namespace EvtaVo.Tests
                 + "<s4241>300</s4241><s4193>bell</s4193><s4241>300</s4241><s4193>chime</s4193><s4285 /></script>");
 
             app.WaitFor("shown: clearButton");
-            app.Run("wait 300");
+            app.WaitUntil(() => SoundStarts(app.Output) == 3);
             string played = app.Output;
             Assert.Equal(1, app.Server.MediaRequests["chime"]);
-            Assert.Equal(3, played.Split('\n').Count(line => line.StartsWith("sound: start")));
             Assert.Equal(2, played.Split('\n').Count(line => line.StartsWith("sound: stop")));
 
             Assert.StartsWith("sound: pause", app.Run("pause"));

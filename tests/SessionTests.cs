@@ -70,7 +70,9 @@ namespace EvtaVo.Tests
             app.Run("tap Account");
             app.WaitFor("keyboard: shown");
 
-            string refused = app.Run("type answerInput2 ada 99", "done answerInput2", "wait 300", "tap submitButton");
+            app.Run("type answerInput2 ada 99", "done answerInput2");
+            app.WaitFor("shown: submitButton");
+            string refused = app.Run("tap submitButton");
             Assert.Contains("toast: s5426", refused);
 
             app.Run("type answerInput2  ada_99 ", "done answerInput2", "wait 300", "tap submitButton");
@@ -91,7 +93,9 @@ namespace EvtaVo.Tests
             string address = Environment.GetEnvironmentVariable("EVTAVO_SERVER");
             Environment.SetEnvironmentVariable("EVTAVO_SERVER", "http://127.0.0.1:9");
 
-            app.Run("type answerInput2 ada", "done answerInput2", "wait 300", "tap submitButton");
+            app.Run("type answerInput2 ada", "done answerInput2");
+            app.WaitFor("shown: submitButton");
+            app.Run("tap submitButton");
             app.WaitFor("dialog: s5590 | s5627ConnectFailure | [s4329]");
             Environment.SetEnvironmentVariable("EVTAVO_SERVER", address);
             app.Run("press s4329");
@@ -103,7 +107,9 @@ namespace EvtaVo.Tests
         [Fact]
         public void ResumeAfterALongAbsenceStartsTheSessionAgain()
         {
-            using var app = new AppRun().WithoutPrompts().Start();
+            using var app = new AppRun().Start();
+            // The first prompt comes once the start has found no record; the record comes after.
+            app.WaitFor("dialog: s6806");
             app.WithRecord();
             app.Run("pause", "resume", "wait 1500");
             Assert.Null(PageLoader.CurrentSession);
