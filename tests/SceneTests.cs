@@ -6,7 +6,7 @@ namespace EvtaVo.Tests
 {
     public class SceneTests
     {
-        static int SoundStarts(string output) => output.Split('\n').Count(line => line.StartsWith("sound: start"));
+        static int Lines(string output, string start) => output.Split('\n').Count(line => line.StartsWith(start));
 
         static AppRun PlayLevelOne(string script = null)
         {
@@ -36,7 +36,7 @@ namespace EvtaVo.Tests
 
             Assert.Contains("TextView (label_textView) \"You walk to the river.\"", screen);
             // The chime starts unawaited, so its start may come before or after the message.
-            app.WaitUntil(() => SoundStarts(app.Output) == 2);
+            app.WaitUntil(() => Lines(app.Output, "sound: start") == 2);
             Assert.Equal(1, app.Server.MediaRequests["chime"]);
             Assert.Equal(1, app.Server.MediaRequests["bell"]);
             Assert.False(app.Server.MediaRequests.ContainsKey("door"));
@@ -62,10 +62,10 @@ namespace EvtaVo.Tests
                 + "<s4241>300</s4241><s4193>bell</s4193><s4241>300</s4241><s4193>chime</s4193><s4285 /></script>");
 
             app.WaitFor("shown: clearButton");
-            app.WaitUntil(() => SoundStarts(app.Output) == 3);
+            app.WaitUntil(() => Lines(app.Output, "sound: start") == 3);
             string played = app.Output;
             Assert.Equal(1, app.Server.MediaRequests["chime"]);
-            Assert.Equal(2, played.Split('\n').Count(line => line.StartsWith("sound: stop")));
+            Assert.Equal(2, Lines(played, "sound: stop"));
 
             Assert.StartsWith("sound: pause", app.Run("pause"));
             Assert.StartsWith("sound: start", app.Run("resume"));
