@@ -161,11 +161,11 @@ namespace App
                     return null;
                 }
 
-                // Playback starts from the Prepared event rather than right away, so the sound
-                // begins only once the player is ready.
-                candidate.Prepared += (s, e) => (s as MediaPlayer).Start();
-
+                // MediaPlayer.Create returns a player that is already prepared and raises no
+                // Prepared event afterwards, so playback starts right away.
                 candidate.Looping = looping;
+
+                candidate.Start();
 
                 return candidate;
             }
