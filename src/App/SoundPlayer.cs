@@ -77,12 +77,12 @@ namespace App
                     DisposeCurrentPlayer();
 
                     // This can be null if creation failed; SetVolume skips null, and CurrentSource
-                    // is still recorded.
+                    // stays null, so the next request for the same source tries again.
                     CurrentPlayer = await CreatePlayerAsync(audioFileNameAndPath, looping);
 
                     SetVolume(CurrentPlayer, volume);
 
-                    CurrentSource = audioFileNameAndPath;
+                    CurrentSource = CurrentPlayer == null ? null : audioFileNameAndPath;
                 }
                 finally
                 {
