@@ -53,6 +53,7 @@ namespace EvtaVo.Tests
             app.WaitFor("shown: menuLayout");
 
             Assert.Equal(1, app.Server.MediaRequests["s5813"]);
+            Assert.DoesNotContain("shown: clearButton", app.Output);
         }
 
         [Fact]

@@ -139,13 +139,11 @@ namespace App
 			}
 			catch (Exception ex)
 			{
-				// Any failure in a step is reported and a retry is offered here, so RunAsync may
-				// offer a second retry when this returns false.
+				// Any failure in a step is reported here; returning false lets RunAsync offer the
+				// retry instead of finishing the script.
 				await PageLoader.ReportErrorAsync(Loader, ex);
 
-				Retry();
-
-				return EmbeddedData.ReadInt32(2616) != 0;
+				return EmbeddedData.ReadInt32(2588) != 0;
 			}
 		}
 
