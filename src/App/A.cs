@@ -57,8 +57,8 @@ using Android.Runtime;
 							reader.Close();
 						}
 					} else {
-						// Sized to the stream's reported length so the copy needs no regrowth.
-						using (System.IO.MemoryStream ms = new System.IO.MemoryStream(((int)(input.Length)))) {
+						// Asset streams report no length, so the copy grows as it reads.
+						using (System.IO.MemoryStream ms = new System.IO.MemoryStream()) {
 							input.CopyTo(ms);
 							BinaryFiles.Add(filename, ms.ToArray());
 							ms.Close();
