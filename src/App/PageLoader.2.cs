@@ -21,7 +21,8 @@ namespace App
             {
                 try
                 {
-                    // Busy is shown on every attempt but hidden only on the success path.
+                    // Busy is shown on every attempt and hidden again on success or before a failure's
+                    // message.
                     source.ShowBusy();
                     // CurrentSession is set only after SaveAsync succeeds, so a failed first save
                     // reloads the record from the store on the next attempt.
@@ -46,17 +47,20 @@ namespace App
                 }
                 catch (WebException wError)
                 {
+                    source.HideBusy();
                     await source.ShowMessage(StringResources.ReadString(5590),
                         ActionUrlBuilder.Combine(StringResources.ReadString(5627), wError.Status.ToString()),
                         StringResources.ReadString(4329), null, null);
                 }
                 catch (TimeoutException)
                 {
+                    source.HideBusy();
                     await source.ShowMessage(StringResources.ReadString(5590), StringResources.ReadString(5722),
                         StringResources.ReadString(4329), null, null);
                 }
                 catch (Exception generalException)
                 {
+                    source.HideBusy();
                     await ReportErrorAsync(source, generalException);
                 }
                 // Every failure, including the general exception branch, waits before the next

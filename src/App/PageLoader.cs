@@ -65,15 +65,15 @@ namespace App
                         // so a failure that keeps coming back keeps prompting the user.
                         await loader.ShowMessage(
                             "Payment cloud error",
-                            "Something has went wrong, please try again. If the error keeps going, please contact support and show the error to fix this problem!\n\nError result message: ",
+                            "Something has went wrong, please try again. If the error keeps going, please contact support and show the error to fix this problem!\n\nError result message: " + exception.Message,
                             "Ok", "", "");
                     }
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
                     await loader.ShowMessage(
                         "Payment cloud error",
-                        "Something has went wrong, please try again. If the error keeps going, please contact support and show the error to fix this problem!\n\nError result message: ",
+                        "Something has went wrong, please try again. If the error keeps going, please contact support and show the error to fix this problem!\n\nError result message: " + exception.Message,
                         "Ok", "", "");
                 }
             }
