@@ -81,8 +81,8 @@ namespace EvtaVo.Tests
 
             app.WaitFor("dialog: s7536 | s7561");
             app.Run("press s6878");
-            app.WaitFor("dialog: s9520 | s9541 | (text box) | [Cancel] [Forgot Password]");
-            app.Run("enter 123456", "press Cancel");
+            app.WaitFor("dialog: s9520 | s9541 | (text box) | [Ok] [Forgot Password]");
+            app.Run("enter 123456", "press Ok");
             app.WaitFor("dialog: s9520 | Device 123456 registered | [s4329]");
             Assert.True(app.Server.DeviceCodes.ContainsKey("123456"));
             Assert.False(File.Exists(Path.Combine(app.Files, "stop-prompt.flag")));
@@ -98,7 +98,7 @@ namespace EvtaVo.Tests
             app.WaitFor("dialog: s6806 | s6921 | [s7097] [s5929] [s5036]");
             app.Run("press s7097");
             app.WaitFor("dialog: s7097 | s9664 | (text box)");
-            app.Run("enter Lovely scenes", "press Cancel");
+            app.Run("enter Lovely scenes", "press Ok");
             app.WaitFor("dialog: s7097 | s9701 | [s4329]");
 
             Assert.Equal("Lovely scenes", app.Server.NamedMessages.Single().Text);
@@ -123,7 +123,7 @@ namespace EvtaVo.Tests
             app.WaitFor("dialog: s9177 | s9200 | (text box)");
             // The item's page loads meanwhile and reads the record; the value is typed after it.
             app.WaitForScreen("Button \"Gardens16283\"");
-            app.Run("enter blue", "press Cancel");
+            app.Run("enter blue", "press Ok");
             app.WaitFor("dialog: s9440 | s9465 | [s4329]");
             Assert.Equal("blue", app.Server.Records[record.Id].Value);
 
@@ -141,7 +141,7 @@ namespace EvtaVo.Tests
 
             MainActivity.Instance.RunOnUiThread(() => PageLoader.HandleUpdate(loader));
             app.WaitFor("dialog: s9520");
-            app.Run("enter 12", "press Cancel");
+            app.Run("enter 12", "press Ok");
             app.WaitFor("dialog: s9574 | s9599 | [s4329]");
             app.Run("press s4329");
 
@@ -152,7 +152,7 @@ namespace EvtaVo.Tests
                 PageLoader.HandleRefresh(loader);
             });
             app.WaitFor("dialog: s9177");
-            string quiet = app.Run("press Forgot Password", "press Cancel", "press Forgot Password", "wait 500");
+            string quiet = app.Run("press Forgot Password", "press Ok", "press Forgot Password", "wait 500");
 
             Assert.DoesNotContain("dialog:", quiet);
             Assert.Empty(app.Server.NamedMessages);

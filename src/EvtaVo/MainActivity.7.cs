@@ -32,7 +32,7 @@ namespace EvtaVo
 
 			var dlg = builder
 					.SetView(passwordBox)
-					.SetPositiveButton(Resource.String.Cancel, (s, e) =>
+					.SetPositiveButton("Ok", (s, e) =>
 					{
 						tcs.SetResult(passwordBox.Text);
 					})
