@@ -181,10 +181,10 @@ namespace EvtaVo
 
         void UpdateBannerHeight(int v)
         {
-            bannerImage.Visibility = v == 0 ? ViewStates.Visible : ViewStates.Invisible;
+            bannerImage.Visibility = v == 0 ? ViewStates.Invisible : ViewStates.Visible;
             ViewGroup.LayoutParams layoutParams = bannerImage.LayoutParameters;
             // Height is v ninths of the screen; with a 1800 pixel screen and v = 2 that is 400
-            // pixels, and v = 0 gives height 0 while the banner is marked visible.
+            // pixels, and v = 0 gives height 0 with the banner hidden.
             layoutParams.Height = Resources.DisplayMetrics.HeightPixels * v / 9;
             bannerImage.LayoutParameters = layoutParams;
         }
