@@ -259,16 +259,13 @@ namespace Android.Media
 			this.source = source;
 		}
 
-#pragma warning disable CS0067 // raised by prepareAsync on Android, which the app never calls
-		public event EventHandler Prepared;
-#pragma warning restore CS0067
 		public bool Looping { get; set; }
 		public bool IsPlaying { get; private set; }
 		internal float Volume { get; private set; } = 1;
 
 		// Null when the source cannot be played: a missing or empty file, an unknown raw resource,
 		// a scheme the console cannot read. Otherwise the player is returned prepared, as on
-		// Android: no Prepared event follows.
+		// Android.
 		public static MediaPlayer Create(Context context, Android.Net.Uri uri)
 		{
 			string text = uri?.ToString() ?? "";
