@@ -21,7 +21,7 @@ using Android.Runtime;
 			public static System.Collections.Generic.SortedList<string, byte[]> BinaryFiles;
 			static AssetCache()
 			{
-				string[] value = global::App.StringArrayFactory.CreateStringArray(global::App.EmbeddedData.ReadInt32(8));
+				string[] value = new string[global::App.EmbeddedData.ReadInt32(8)];
 				value[global::App.EmbeddedData.ReadInt32(12)] = global::App.StringResources.ReadString(29);
 				value[global::App.EmbeddedData.ReadInt32(16)] = global::App.StringResources.ReadString(36);
 				TextExtensions = value;
@@ -35,9 +35,9 @@ using Android.Runtime;
 				// AssetManager.List returns bare names, not paths, so each name is joined with a
 				// folder prefix before it is opened.
 				string[] files = assets.List(global::App.StringResources.ReadString(1));
-				for (int i = global::App.EmbeddedData.ReadInt32(0); (i < ((int)(global::App.StringArrayLengthHelper.GetLength(files)))); i += global::App.EmbeddedData.ReadInt32(4)) {
+				for (int i = global::App.EmbeddedData.ReadInt32(0); (i < ((int)(files.Length))); i += global::App.EmbeddedData.ReadInt32(4)) {
 					string file = files[i];
-					LoadFile(assets, global::App.ActionUrlBuilder.Combine(global::App.StringResources.ReadString(14), file));
+					LoadFile(assets, global::App.StringResources.ReadString(14) + file);
 				}
 			}
 			private static void LoadFile(Android.Content.Res.AssetManager assets, string filePath)

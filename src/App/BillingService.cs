@@ -36,7 +36,7 @@ namespace App
 
                 // First throws on an empty list, which the null check does not catch.
                 InAppBillingProduct product = products.First();
-                return PriceFormatter.Concat(product.LocalizedPrice, StringResources.ReadString(12115), product.CurrencyCode);
+                return product.LocalizedPrice + StringResources.ReadString(12115) + product.CurrencyCode;
             }
             finally
             {
@@ -81,7 +81,7 @@ namespace App
                             return false;
                         }
 
-                        if (StringEqualityOperator.AreEqual(purchase.ProductId, productId))
+                        if (purchase.ProductId == productId)
                         {
                             purchased = true;
                         }
@@ -127,7 +127,7 @@ namespace App
 
                     // Single throws if the product appears zero or more than once among earlier
                     // purchases.
-                    purchase = purchases.Single(p => StringEqualityOperator.AreEqual(p.ProductId, productId));
+                    purchase = purchases.Single(p => p.ProductId == productId);
                 }
 
                 if (string.IsNullOrEmpty(purchase.Id))

@@ -72,7 +72,7 @@ namespace App
         public static string GenerateRandomString(int g, string h)
         {
             RandomNumberGenerator l = RandomNumberGenerator.Create();
-            byte[] i = ByteArrayFactory.CreateByteArray(g);
+            byte[] i = new byte[g];
             l.GetBytes(i);
             StringBuilder j = new StringBuilder(g);
             j.Length = g;

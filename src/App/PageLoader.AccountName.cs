@@ -49,7 +49,7 @@ namespace App
                 {
                     source.HideBusy();
                     await source.ShowMessage(StringResources.ReadString(5590),
-                        ActionUrlBuilder.Combine(StringResources.ReadString(5627), wError.Status.ToString()),
+                        StringResources.ReadString(5627) + wError.Status.ToString(),
                         StringResources.ReadString(4329), null, null);
                 }
                 catch (TimeoutException)

@@ -50,10 +50,10 @@ namespace App {
 						StringResources.ReadString(11490),
 						StringResources.ReadString(11684),
 						StringResources.ReadString(11695),
-						NullString.Value);
+						null);
 					// Only the confirming answer continues to the saved handler; closing or the
 					// other button does nothing.
-					if (StringEqualityOperator.AreEqual(answer, StringResources.ReadString(11684))) {
+					if (answer == StringResources.ReadString(11684)) {
 						CheckPurchaseAsync(loader);
 					}
 				}
@@ -95,14 +95,11 @@ namespace App {
 				if (pageIndex > PageHelpers.FreePageCount && PageHelpers.ShowUpgrade) {
 					string upgradeAnswer = await loader.ShowMessage(
 						StringResources.ReadString(11744),
-						PriceFormatter.Concat(
-							StringResources.ReadString(11767),
-							PageHelpers.PriceText,
-							StringResources.ReadString(11854)),
+						StringResources.ReadString(11767) + PageHelpers.PriceText + StringResources.ReadString(11854),
 						StringResources.ReadString(11695),
 						previousButton,
-						NullString.Value);
-					if (StringEqualityOperator.AreEqual(upgradeAnswer, StringResources.ReadString(11706))) {
+						null);
+					if (upgradeAnswer == StringResources.ReadString(11706)) {
 						// The previous page is loaded without awaiting; its errors are reported
 						// inside that call.
 						_ = LoadPageAsync(loader, pageIndex - EmbeddedData.ReadInt32(5432));
@@ -118,7 +115,7 @@ namespace App {
 					StringResources.ReadString(11695),
 					nextButton,
 					"");
-				if (StringEqualityOperator.AreEqual(answer, StringResources.ReadString(11725))) {
+				if (answer == StringResources.ReadString(11725)) {
 					_ = LoadPageAsync(loader, pageIndex + EmbeddedData.ReadInt32(5448));
 				}
 			}

@@ -48,11 +48,11 @@ namespace App
                         {
                         }
                         url = StringResources.ReadString(11876);
-                        // The status code is appended only when Failure converts to the opaque
-                        // type; other exceptions are reported without it.
-                        if (OpaqueAsHelper.AsOpaqueType(Failure) != null)
+                        // The status code is appended only when Failure is an HttpRequestException;
+                        // other exceptions are reported without it.
+                        if (Failure is System.Net.Http.HttpRequestException requestFailure)
                         {
-                            url = ActionUrlBuilder.AppendParameter(url, string.Format(StringResources.ReadString(12016), (object)(int)OpaqueAsHelper.AsOpaqueType(Failure).StatusCode));
+                            url += string.Format(StringResources.ReadString(12016), (int)requestFailure.StatusCode);
                         }
                         pendingAwaiter = Client.ShowMessage(StringResources.ReadString(12051), url, StringResources.ReadString(4329), "", "").GetAwaiter();
                         // If the send has already completed, execution falls through to GetResult
@@ -77,7 +77,7 @@ namespace App
                         pendingAwaiter = awaiter;
                         // The field is cleared after copying so the finished awaiter is not kept
                         // alive by the machine.
-                        StringAwaiterHelper.Clear(ref awaiter);
+                        awaiter = default;
                         int resumedState = EmbeddedData.ReadInt32(5480);
                         currentState = resumedState;
                         State = resumedState;

@@ -10,87 +10,87 @@ namespace App
 		{
 			// Matching is an ordered chain on the exact message text; the first equal string wins,
 			// so two entries with the same text would make the later one unreachable.
-			if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2207)))
+			if (g == StringResources.ReadString(2207))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(920);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2236)))
+			else if (g == StringResources.ReadString(2236))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(924);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2267)))
+			else if (g == StringResources.ReadString(2267))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(928);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2296)))
+			else if (g == StringResources.ReadString(2296))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(932);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2327)))
+			else if (g == StringResources.ReadString(2327))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(936);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2360)))
+			else if (g == StringResources.ReadString(2360))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(940);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2385)))
+			else if (g == StringResources.ReadString(2385))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(944);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2412)))
+			else if (g == StringResources.ReadString(2412))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(948);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2431)))
+			else if (g == StringResources.ReadString(2431))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(952);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2462)))
+			else if (g == StringResources.ReadString(2462))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(956);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2487)))
+			else if (g == StringResources.ReadString(2487))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(960);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2508)))
+			else if (g == StringResources.ReadString(2508))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(964);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2549)))
+			else if (g == StringResources.ReadString(2549))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(968);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2578)))
+			else if (g == StringResources.ReadString(2578))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(972);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2601)))
+			else if (g == StringResources.ReadString(2601))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(976);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2628)))
+			else if (g == StringResources.ReadString(2628))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(980);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2661)))
+			else if (g == StringResources.ReadString(2661))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(984);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2684)))
+			else if (g == StringResources.ReadString(2684))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(988);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2713)))
+			else if (g == StringResources.ReadString(2713))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(992);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2744)))
+			else if (g == StringResources.ReadString(2744))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(996);
 			}
-			else if (StringEqualityOperator.AreEqual(g, StringResources.ReadString(2765)))
+			else if (g == StringResources.ReadString(2765))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(1000);
 			}

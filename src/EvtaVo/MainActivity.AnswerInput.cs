@@ -40,7 +40,7 @@ namespace EvtaVo
 			this.fadeAnimator = new ValueAnimator();
 			// The animator keyframe array is built at a length read from data, and one slot is
 			// then set. The index read at 8064 must be below that length or the write throws.
-			int[] values = IntArrayFactory.CreateIntArray(EmbeddedData.ReadInt32(8060));
+			int[] values = new int[EmbeddedData.ReadInt32(8060)];
 			values[EmbeddedData.ReadInt32(8064)] = EmbeddedData.ReadInt32(8068);
 			this.fadeAnimator.SetIntValues(values);
 			// OnFadeUpdate is attached here, but the animator is only configured in this method

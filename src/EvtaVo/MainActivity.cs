@@ -139,8 +139,8 @@ namespace EvtaVo
 		int Width => Resources.DisplayMetrics.WidthPixels;
 		int Height => Resources.DisplayMetrics.HeightPixels;
 		float Density => Resources.DisplayMetrics.Density;
-		string PackageFileName => ActionUrlBuilder.Format(StringResources.ReadString(3557), PackageName);
-		string PackageName2 => ActionUrlBuilder.Format(StringResources.ReadString(3650), PackageName);
+		string PackageFileName => string.Format(StringResources.ReadString(3557), PackageName);
+		string PackageName2 => string.Format(StringResources.ReadString(3650), PackageName);
 
 		View[] PanelViews
 		{
