@@ -7,95 +7,83 @@ namespace App
 {
     internal static class CryptoHelpers
     {
-        public static async Task<string> HashSha256HexAsync(string g)
+        public static async Task<string> HashSha256HexAsync(string text)
         {
-            var h = await HashSha256Async(g);
-            var i = BytesToHex(h);
-            return i;
+            return BytesToHex(await HashSha256Async(text));
         }
-        public static async Task<string> HashSha256HexAsync(byte[] g)
+        public static async Task<string> HashSha256HexAsync(byte[] data)
         {
-            var h = await HashSha256Async(g).ConfigureAwait(false);
-            var i = BytesToHex(h);
-            return i;
+            return BytesToHex(await HashSha256Async(data).ConfigureAwait(false));
         }
-        public static string BytesToHex(byte[] g)
+        public static string BytesToHex(byte[] bytes)
         {
-            return BitConverter.ToString(g).Replace(StringResources.ReadString(506), "");
+            return BitConverter.ToString(bytes).Replace(StringResources.ReadString(506), "");
         }
-        public static async Task<byte[]> HashSha256Async(string g)
+        public static async Task<byte[]> HashSha256Async(string text)
         {
-            SHA256 h = SHA256.Create();
-            return h.ComputeHash(Encoding.UTF8.GetBytes(g));
+            return SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(text));
         }
-        public static async Task<byte[]> HashSha256Async(byte[] g)
+        public static async Task<byte[]> HashSha256Async(byte[] data)
         {
-            return SHA256.Create().ComputeHash(g);
+            return SHA256.Create().ComputeHash(data);
         }
-        public static async Task<string> HashMd5HexAsync(string g)
+        public static async Task<string> HashMd5HexAsync(string text)
         {
-            MD5 h = MD5.Create();
-            byte[] i = h.ComputeHash(Encoding.UTF8.GetBytes(g));
-            var j = BytesToHex(i);
-            return j;
+            return BytesToHex(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text)));
         }
-        public static async Task<byte[]> EncryptAsync(string g, string h)
+        public static async Task<byte[]> EncryptAsync(string plainText, string password)
         {
-            Aes i = Aes.Create();
-            var j = await HashSha256Async(h);
-            i.Key = j;
+            Aes aes = Aes.Create();
+            aes.Key = await HashSha256Async(password);
 
-            i.IV = AsyncTextLoader.TextBytes;
-            i.Padding = PaddingMode.PKCS7;
-            i.Mode = CipherMode.CBC;
+            aes.IV = AsyncTextLoader.TextBytes;
+            aes.Padding = PaddingMode.PKCS7;
+            aes.Mode = CipherMode.CBC;
 
-            ICryptoTransform k = i.CreateEncryptor();
-            byte[] l = Encoding.UTF8.GetBytes(g);
-            var m = k.TransformFinalBlock(l, 0, l.Length);
-            return m;
+            ICryptoTransform encryptor = aes.CreateEncryptor();
+            byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
+            return encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
         }
-        public static async Task<string> DecryptAsync(byte[] g, string h)
+        public static async Task<string> DecryptAsync(byte[] cipherBytes, string password)
         {
-            Aes i = Aes.Create();
-            var j = await HashSha256Async(h);
-            i.Key = j;
+            Aes aes = Aes.Create();
+            aes.Key = await HashSha256Async(password);
 
-            i.IV = AsyncTextLoader.TextBytes;
-            i.Padding = PaddingMode.PKCS7;
-            i.Mode = CipherMode.CBC;
+            aes.IV = AsyncTextLoader.TextBytes;
+            aes.Padding = PaddingMode.PKCS7;
+            aes.Mode = CipherMode.CBC;
 
-            ICryptoTransform k = i.CreateDecryptor();
-            byte[] l = k.TransformFinalBlock(g, 0, g.Length);
-            string m = Encoding.UTF8.GetString(l);
-            return m;
+            ICryptoTransform decryptor = aes.CreateDecryptor();
+            byte[] plainBytes = decryptor.TransformFinalBlock(cipherBytes, 0, cipherBytes.Length);
+            return Encoding.UTF8.GetString(plainBytes);
         }
-        public static string GenerateRandomString(int g, string h)
+        public static string GenerateRandomString(int length, string alphabet)
         {
-            RandomNumberGenerator l = RandomNumberGenerator.Create();
-            byte[] i = new byte[g];
-            l.GetBytes(i);
-            StringBuilder j = new StringBuilder(g);
-            j.Length = g;
-            for (int k = 0; k < g; k += 1)
+            RandomNumberGenerator random = RandomNumberGenerator.Create();
+            byte[] randomBytes = new byte[length];
+            random.GetBytes(randomBytes);
+            StringBuilder builder = new StringBuilder(length);
+            builder.Length = length;
+            for (int index = 0; index < length; index += 1)
             {
-                j[k] = h[i[k] % h.Length];
+                builder[index] = alphabet[randomBytes[index] % alphabet.Length];
             }
-            return j.ToString();
+            return builder.ToString();
         }
-        public static string DecodeShiftedBase64(string g)
+        public static string DecodeShiftedBase64(string encoded)
         {
-            byte[] h = Convert.FromBase64String(g);
-            string i = "";
-            int j = 0;
-            for (int k = 0; k < h.Length; k += 2)
+            byte[] bytes = Convert.FromBase64String(encoded);
+            string decoded = "";
+            int previous = 0;
+            for (int index = 0; index < bytes.Length; index += 2)
             {
-                byte l = (byte)(((h[k] + 0 - j * 4) % 10 * 10) % 256);
-                j = l;
+                byte value = (byte)(((bytes[index] + 0 - previous * 4) % 10 * 10) % 256);
+                previous = value;
 
-                i += (((char)(l + 32)).ToString());
+                decoded += ((char)(value + 32)).ToString();
             }
 
-            return i;
+            return decoded;
         }
     }
 }

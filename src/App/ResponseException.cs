@@ -6,91 +6,91 @@ namespace App
 	{
 		public ErrorCode ErrorCode;
 
-		public ResponseException(string g) : base(g)
+		public ResponseException(string message) : base(message)
 		{
 			// Matching is an ordered chain on the exact message text; the first equal string wins,
 			// so two entries with the same text would make the later one unreachable.
-			if (g == StringResources.ReadString(2207))
+			if (message == StringResources.ReadString(2207))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(920);
 			}
-			else if (g == StringResources.ReadString(2236))
+			else if (message == StringResources.ReadString(2236))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(924);
 			}
-			else if (g == StringResources.ReadString(2267))
+			else if (message == StringResources.ReadString(2267))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(928);
 			}
-			else if (g == StringResources.ReadString(2296))
+			else if (message == StringResources.ReadString(2296))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(932);
 			}
-			else if (g == StringResources.ReadString(2327))
+			else if (message == StringResources.ReadString(2327))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(936);
 			}
-			else if (g == StringResources.ReadString(2360))
+			else if (message == StringResources.ReadString(2360))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(940);
 			}
-			else if (g == StringResources.ReadString(2385))
+			else if (message == StringResources.ReadString(2385))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(944);
 			}
-			else if (g == StringResources.ReadString(2412))
+			else if (message == StringResources.ReadString(2412))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(948);
 			}
-			else if (g == StringResources.ReadString(2431))
+			else if (message == StringResources.ReadString(2431))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(952);
 			}
-			else if (g == StringResources.ReadString(2462))
+			else if (message == StringResources.ReadString(2462))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(956);
 			}
-			else if (g == StringResources.ReadString(2487))
+			else if (message == StringResources.ReadString(2487))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(960);
 			}
-			else if (g == StringResources.ReadString(2508))
+			else if (message == StringResources.ReadString(2508))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(964);
 			}
-			else if (g == StringResources.ReadString(2549))
+			else if (message == StringResources.ReadString(2549))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(968);
 			}
-			else if (g == StringResources.ReadString(2578))
+			else if (message == StringResources.ReadString(2578))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(972);
 			}
-			else if (g == StringResources.ReadString(2601))
+			else if (message == StringResources.ReadString(2601))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(976);
 			}
-			else if (g == StringResources.ReadString(2628))
+			else if (message == StringResources.ReadString(2628))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(980);
 			}
-			else if (g == StringResources.ReadString(2661))
+			else if (message == StringResources.ReadString(2661))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(984);
 			}
-			else if (g == StringResources.ReadString(2684))
+			else if (message == StringResources.ReadString(2684))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(988);
 			}
-			else if (g == StringResources.ReadString(2713))
+			else if (message == StringResources.ReadString(2713))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(992);
 			}
-			else if (g == StringResources.ReadString(2744))
+			else if (message == StringResources.ReadString(2744))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(996);
 			}
-			else if (g == StringResources.ReadString(2765))
+			else if (message == StringResources.ReadString(2765))
 			{
 				ErrorCode = (ErrorCode)EmbeddedData.ReadInt32(1000);
 			}
@@ -106,9 +106,9 @@ namespace App
 		/// Used when the code is known already; the message is just the enum name, so the text
 		/// chain above is never run.
 		/// </summary>
-		public ResponseException(ErrorCode g) : base(g.ToString())
+		public ResponseException(ErrorCode code) : base(code.ToString())
 		{
-			ErrorCode = g;
+			ErrorCode = code;
 		}
 	}
 
@@ -118,20 +118,20 @@ namespace App
 		public string Message;
 		public Newtonsoft.Json.Linq.JObject Data;
 
-		public ApiResponse(string g)
+		public ApiResponse(string json)
 		{
 			Success = EmbeddedData.ReadInt32(1008) != 0;
 			Message = "";
 			// Parse throws on malformed JSON or a non-object root, so such replies surface as a
 			// Newtonsoft exception, not a ResponseException.
-			Newtonsoft.Json.Linq.JObject h = Newtonsoft.Json.Linq.JObject.Parse(g);
+			Newtonsoft.Json.Linq.JObject reply = Newtonsoft.Json.Linq.JObject.Parse(json);
 			// Value<bool> throws if the key is missing, since a null token cannot become a
 			// non-nullable bool.
-			Success = h.Value<bool>(StringResources.ReadString(2800));
-			Message = h.Value<string>(StringResources.ReadString(2815));
+			Success = reply.Value<bool>(StringResources.ReadString(2800));
+			Message = reply.Value<string>(StringResources.ReadString(2815));
 			// Data is read before the success check, so it is filled in even on replies that are
 			// about to throw.
-			Data = h.Value<Newtonsoft.Json.Linq.JObject>(StringResources.ReadString(2834));
+			Data = reply.Value<Newtonsoft.Json.Linq.JObject>(StringResources.ReadString(2834));
 			if (!Success)
 			{
 				// Throwing here means a failed reply never produces an ApiResponse object for the
@@ -140,10 +140,10 @@ namespace App
 			}
 		}
 
-		public T GetValue<T>(string g)
+		public T GetValue<T>(string key)
 		{
 			// Throws NullReferenceException when the reply carried no data object.
-			return Data.Value<T>(g);
+			return Data.Value<T>(key);
 		}
 	}
 }
