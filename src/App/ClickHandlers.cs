@@ -47,7 +47,7 @@ namespace App
             MainActivity owner = SharedContext.Owner;
             try
             {
-                await owner.Animate(PageMode.Image, false);
+                await owner.OpenPageAsync(PageMode.Image, false);
                 Guid id = PageLoader.CurrentSession.Id;
                 ScriptPlayer player = await ScriptPlayer.StartAsync(id, "scripts/" + SharedContext.Position + "/" + Mode + "?id=" + id);
                 await player.RunAsync();

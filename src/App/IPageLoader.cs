@@ -9,7 +9,7 @@ namespace App
     /// </summary>
     internal interface IPageLoader
     {
-        IActivityEvents Provider { get; }
+        IActivityEvents ActivityEvents { get; }
 
         Task<string> ShowMessage(string title, string message, string okButton, string neutralButton, string cancelButton);
 
@@ -17,13 +17,13 @@ namespace App
 
         Task<string> ShowPasswordDialog(string title, string message);
 
-        Task ShowKeyboardEditor();
+        Task FadeInAsync();
 
-        Task HideKeyboardEditor();
+        Task FadeOutAsync();
 
-        Task Animate(PageMode mode, bool skipLoad);
+        Task OpenPageAsync(PageMode mode, bool skipLoad);
 
-        void Store(string s);
+        void SetBusyText(string text);
 
         void ShowBusy();
 
@@ -39,16 +39,16 @@ namespace App
     /// </summary>
     internal interface IActivityEvents
     {
-        void Image(byte[] image, bool isFront, bool shrink, float alpha);
+        void ShowImage(byte[] image, bool isFront, bool shrink, float alpha);
 
-        void TouchEventHandler(Action selected);
+        void ShowContinue(Action selected);
 
-        void Options(IEnumerable<string> options, Action<string> selected);
+        void ShowChoices(IEnumerable<string> options, Action<string> selected);
 
-        void Label(string label);
+        void SetSpeaker(string speaker);
 
-        void ReplaceLabel(string label);
+        void ShowText(string text);
 
-        void Keyboard();
+        void Finish();
     }
 }

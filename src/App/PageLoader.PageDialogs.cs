@@ -33,7 +33,7 @@ namespace App {
 				EmbeddedData.ReadInt32(5304) != 0,
 				EmbeddedData.ReadSingle(5308));
 			// The page is opened without awaiting, so the tick handler does not wait for it.
-			_ = loader.Animate(
+			_ = loader.OpenPageAsync(
 				(PageMode)EmbeddedData.ReadInt32(5320),
 				EmbeddedData.ReadInt32(5324) != 0);
 		}

@@ -37,9 +37,9 @@ namespace App
 
         static string[] BuildChannels() => new string[0];
 
-        internal static Task ClearAsync(IPageLoader loader) => loader.Animate(PageMode.Menu, false);
+        internal static Task ClearAsync(IPageLoader loader) => loader.OpenPageAsync(PageMode.Menu, false);
 
-        internal static Task PauseAsync(IPageLoader loader) => loader.Animate(PageMode.MenuTop, false);
+        internal static Task PauseAsync(IPageLoader loader) => loader.OpenPageAsync(PageMode.MenuTop, false);
 
         internal static void ClearCacheFiles(IPageLoader loader)
         {

@@ -32,7 +32,7 @@ namespace App
 
 		private IActivityEvents ActivityEvents
 		{
-			get => Loader.Provider;
+			get => Loader.ActivityEvents;
 		}
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace App
 		{
 			if (await ProcessElementAsync(document.DocumentElement))
 			{
-				ActivityEvents.Keyboard();
+				ActivityEvents.Finish();
 			}
 			else
 			{
@@ -100,7 +100,7 @@ namespace App
 							}
 						case var _ when name == StringResources.ReadString(4204):
 							{
-								ActivityEvents.Keyboard();
+								ActivityEvents.Finish();
 								break;
 							}
 						case var _ when name == StringResources.ReadString(4241):
@@ -150,19 +150,19 @@ namespace App
 		void PlaySound(XmlElement element)
 		{
 			var data = Convert.FromBase64String(element.InnerText);
-			ActivityEvents.Image(data, EmbeddedData.ReadInt32(32) != 0, EmbeddedData.ReadInt32(36) != 0, EmbeddedData.ReadSingle(40));
+			ActivityEvents.ShowImage(data, EmbeddedData.ReadInt32(32) != 0, EmbeddedData.ReadInt32(36) != 0, EmbeddedData.ReadSingle(40));
 		}
 
 		void PlayMusic(XmlElement element)
 		{
 			var data = Convert.FromBase64String(element.InnerText);
-			ActivityEvents.Image(data, EmbeddedData.ReadInt32(44) != 0, EmbeddedData.ReadInt32(48) != 0, EmbeddedData.ReadSingle(52));
+			ActivityEvents.ShowImage(data, EmbeddedData.ReadInt32(44) != 0, EmbeddedData.ReadInt32(48) != 0, EmbeddedData.ReadSingle(52));
 		}
 
 		async Task WaitForInputAsync()
 		{
 			inputSource = new TaskCompletionSource<string>();
-			ActivityEvents.TouchEventHandler(Continue);
+			ActivityEvents.ShowContinue(Continue);
 
 			await inputSource.Task;
 		}
@@ -183,7 +183,7 @@ namespace App
 				choices.Add(option.GetAttribute(StringResources.ReadString(3764)), option);
 			}
 
-			ActivityEvents.Options(choices.Keys, SetInput);
+			ActivityEvents.ShowChoices(choices.Keys, SetInput);
 
 			// The source is replaced after ShowChoices is called, so a selection made before this
 			// line would complete the previous, already finished source and throw.
@@ -197,7 +197,7 @@ namespace App
 
 		async Task SpeakAsync(XmlElement element)
 		{
-			ActivityEvents.Label(element.GetAttribute(StringResources.ReadString(4307)));
+			ActivityEvents.SetSpeaker(element.GetAttribute(StringResources.ReadString(4307)));
 
 			// Placeholders are filled before formatting so that substituted text is formatted too.
 			var text = ApplyFormatting(ApplyPlaceholders(element.InnerText));
@@ -209,7 +209,7 @@ namespace App
 			{
 				await Task.Delay(EmbeddedData.ReadInt32(2680));
 
-				ActivityEvents.ReplaceLabel(GetVisibleText(text, length));
+				ActivityEvents.ShowText(GetVisibleText(text, length));
 
 				length += EmbeddedData.ReadInt32(2692);
 			}

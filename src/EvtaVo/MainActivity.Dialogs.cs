@@ -102,9 +102,9 @@ namespace EvtaVo
 			return await tcs.Task;
 		}
 
-		public async Task ShowKeyboardEditor()
+		public async Task FadeInAsync()
 		{
-			// Starting at 0.01 rather than 0 lets HideKeyboardEditor tell that the header has been
+			// Starting at 0.01 rather than 0 lets FadeOutAsync tell that the header has been
 			// shown.
 			headerLayout.Alpha = 0.01F;
 			var viewPropertyAnimator = headerLayout.Animate()
@@ -113,7 +113,7 @@ namespace EvtaVo
 			await Task.Delay(50);
 		}
 
-		public async Task HideKeyboardEditor()
+		public async Task FadeOutAsync()
 		{
 			// At 0.01 or below, the header is treated as already hidden and nothing is animated.
 			if (headerLayout.Alpha > 0.01F)

@@ -19,13 +19,13 @@ namespace EvtaVo
         /// panel and buttons, then fades in. With skipLoad the fade-out is skipped and the header
         /// reappears after a fixed 300 ms delay instead of a fade-in.
         /// </summary>
-        public async Task Animate(PageMode mode, bool skipLoad)
+        public async Task OpenPageAsync(PageMode mode, bool skipLoad)
         {
             try
             {
                 if (!skipLoad)
                 {
-                    await ((IPageLoader)this).HideKeyboardEditor();
+                    await FadeOutAsync();
                 }
                 PrepareForPageChange();
                 // Pages that assign no buttons (Menu, MenuTop, Image, Board) pass this empty array
@@ -120,7 +120,7 @@ namespace EvtaVo
                 SetButtons(buttons);
                 if (!skipLoad)
                 {
-                    await ((IPageLoader)this).ShowKeyboardEditor();
+                    await FadeInAsync();
                 }
                 else
                 {
@@ -133,7 +133,7 @@ namespace EvtaVo
                 // Any exception from the fade, a page's preparation or the view updates ends here
                 // and is shown in a dialog, so the page may be left half switched, with the header
                 // still at alpha 0.
-                await ((IPageLoader)this).ShowMessage("Animation Error", e.Message, "OK", null, null);
+                await ShowMessage("Animation Error", e.Message, "OK", null, null);
             }
         }
     }

@@ -14,9 +14,9 @@ namespace EvtaVo
 {
     public partial class MainActivity : Activity, IPageLoader, IActivityEvents, ISensorEventListener
     {
-        void IPageLoader.Store(string s)
+        void IPageLoader.SetBusyText(string text)
         { 
-            progressText.Text = s; 
+            progressText.Text = text; 
         }
 
         public void ShowMessage(string message)
@@ -48,7 +48,7 @@ namespace EvtaVo
             scrollView.SmoothScrollTo(0, contentPanel2.Bottom);
         }
 
-        void IActivityEvents.Image(byte[] image, bool isFront, bool shrink, float alpha)
+        void IActivityEvents.ShowImage(byte[] image, bool isFront, bool shrink, float alpha)
         {
             try
             {
@@ -78,39 +78,39 @@ namespace EvtaVo
             catch (Exception) { }
         }
 
-        void IActivityEvents.TouchEventHandler(Action selected)
+        void IActivityEvents.ShowContinue(Action selected)
         {
             backgroundImage.Clickable = true;
             // Each call adds another handler to the same view, so registering twice runs selected
-            // twice per tap; it needs Image to have set backgroundImage first.
+            // twice per tap; it needs ShowImage to have set backgroundImage first.
             backgroundImage.Click += delegate { selected(); };
         }
 
-        void IActivityEvents.Label(string label)
+        void IActivityEvents.SetSpeaker(string speaker)
         {
             messageRow = (ViewGroup)LayoutInflater.Inflate(Resource.Layout.label_layout, contentPanel2, false);
             TextView labelView = FindViewByTag<TextView>(messageRow, "label_textView");
             labelView.Typeface = secondaryFont;
-            labelView.SetTextColor(label == "" ? Color.Argb(255, 255, 255, 255) : Color.Argb(255, 126, 126, 126));
+            labelView.SetTextColor(speaker == "" ? Color.Argb(255, 255, 255, 255) : Color.Argb(255, 126, 126, 126));
             contentPanel2.AddView(messageRow);
             ScrollToBottom();
         }
 
-        void IActivityEvents.ReplaceLabel(string label)
+        void IActivityEvents.ShowText(string text)
         {
             // Changes the most recently added label row, as messageRow holds only the last one
             // inflated.
-            FindViewByTag<TextView>(messageRow, "label_textView").Text = label;
+            FindViewByTag<TextView>(messageRow, "label_textView").Text = text;
         }
 
-        void IActivityEvents.Keyboard()
+        void IActivityEvents.Finish()
         {
             Button[] keyboard = new Button[1];
             keyboard[0] = clearButton;
             SetButtons(keyboard);
         }
 
-        void IActivityEvents.Options(IEnumerable<string> options, Action<string> selected)
+        void IActivityEvents.ShowChoices(IEnumerable<string> options, Action<string> selected)
         {
             var optionsLayout = (ViewGroup)LayoutInflater.Inflate(Resource.Layout.options_layout, contentPanel2, false);
             var optionsScrollView = FindViewByTag<ViewGroup>(optionsLayout, "options_layout");

@@ -152,7 +152,7 @@ namespace EvtaVo
 			};
 			foreach (var (view, mode) in pages)
 			{
-				view.Click += (sender, e) => _ = Animate(mode, false);
+				view.Click += (sender, e) => _ = OpenPageAsync(mode, false);
 			}
 			clearButton.Click += OnClearClicked;
 			hintPanel2.Click += OnContinueClicked;

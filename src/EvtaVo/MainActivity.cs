@@ -135,7 +135,7 @@ namespace EvtaVo
 		private string lastError = "";
 		private SortedList<int, Bitmap> bitmapCache = new SortedList<int, Bitmap>();
 
-		IActivityEvents IPageLoader.Provider => this;
+		IActivityEvents IPageLoader.ActivityEvents => this;
 		int Width => Resources.DisplayMetrics.WidthPixels;
 		int Height => Resources.DisplayMetrics.HeightPixels;
 		float Density => Resources.DisplayMetrics.Density;
