@@ -77,12 +77,12 @@ namespace App
 					{
 						case var _ when name == StringResources.ReadString(4154):
 							{
-								PlaySound(node as XmlElement);
+								ShowFrontImage(node as XmlElement);
 								break;
 							}
 						case var _ when name == StringResources.ReadString(4175):
 							{
-								PlayMusic(node as XmlElement);
+								ShowShrunkImage(node as XmlElement);
 								break;
 							}
 						case var _ when name == StringResources.ReadString(4182):
@@ -147,13 +147,13 @@ namespace App
 			}
 		}
 
-		void PlaySound(XmlElement element)
+		void ShowFrontImage(XmlElement element)
 		{
 			var data = Convert.FromBase64String(element.InnerText);
 			ActivityEvents.ShowImage(data, EmbeddedData.ReadInt32(32) != 0, EmbeddedData.ReadInt32(36) != 0, EmbeddedData.ReadSingle(40));
 		}
 
-		void PlayMusic(XmlElement element)
+		void ShowShrunkImage(XmlElement element)
 		{
 			var data = Convert.FromBase64String(element.InnerText);
 			ActivityEvents.ShowImage(data, EmbeddedData.ReadInt32(44) != 0, EmbeddedData.ReadInt32(48) != 0, EmbeddedData.ReadSingle(52));
