@@ -37,7 +37,7 @@ namespace EvtaVo.Tests
             InAppBillingImplementation.Reset();
             PageLoader.CurrentSession = null;
             PageLoader.CacheState = null;
-            PageLoader.RefreshCount = 0;
+            PageLoader.RetryCount = 0;
             PageLoader.LastShownUtc = default;
             PageLoader.PausedUtc = null;
             // Not yet on a page: Start waits for the session to open its first one.

@@ -50,7 +50,7 @@ namespace App
             [4236] = 500, [4736] = 4,
             // OpenItemAsync: load modes for owned, credits and store
             [5004] = 1, [5048] = 2, [5100] = 3,
-            // HandleTickAsync: counts, sound looping and volume, page and skipLoad
+            // HandleRetry: counts, sound looping and volume, page and skipLoad
             [5276] = 2, [5280] = 2, [5284] = 3, [5288] = 0, [5300] = 1, [5304] = 0,
             [5308] = 0.4, [5320] = 0, [5324] = 0,
             // Guide pages: start page, first page, previous and next steps, text index base

@@ -3,18 +3,18 @@ using System.Threading.Tasks;
 
 namespace App {
 	internal static partial class PageLoader {
-		internal static async void HandleTickAsync(IPageLoader loader, object sender, EventArgs e) {
-			RefreshCount++;
+		internal static async void HandleRetry(IPageLoader loader, object sender, EventArgs e) {
+			RetryCount++;
 			// Each branch resets the counter before acting, so a slow handler cannot match the
 			// same count twice.
-			if (RefreshCount == EmbeddedData.ReadInt32(5276)) {
-				RefreshCount = EmbeddedData.ReadInt32(5280);
+			if (RetryCount == EmbeddedData.ReadInt32(5276)) {
+				RetryCount = EmbeddedData.ReadInt32(5280);
 				HandleUpdate(loader);
 				return;
 			}
 
-			if (RefreshCount == EmbeddedData.ReadInt32(5284)) {
-				RefreshCount = EmbeddedData.ReadInt32(5288);
+			if (RetryCount == EmbeddedData.ReadInt32(5284)) {
+				RetryCount = EmbeddedData.ReadInt32(5288);
 				ClearCacheFiles(loader);
 				// The dialog is awaited after the cache files are cleared, so the message shows
 				// once they are gone.
@@ -27,12 +27,12 @@ namespace App {
 				return;
 			}
 
-			RefreshCount = EmbeddedData.ReadInt32(5300);
+			RetryCount = EmbeddedData.ReadInt32(5300);
 			await SoundPlayer.PlayAsync(
 				StringResources.ReadString(5813),
 				EmbeddedData.ReadInt32(5304) != 0,
 				EmbeddedData.ReadSingle(5308));
-			// The page is opened without awaiting, so the tick handler does not wait for it.
+			// The page is opened without awaiting, so the retry handler does not wait for it.
 			_ = loader.OpenPageAsync(
 				(PageMode)EmbeddedData.ReadInt32(5320),
 				EmbeddedData.ReadInt32(5324) != 0);

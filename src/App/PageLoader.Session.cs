@@ -16,7 +16,7 @@ namespace App
 
         public static DateTime LastShownUtc;
 
-        public static int RefreshCount;
+        public static int RetryCount;
 
         /// <summary>
         /// Stamped on pause; a resume after a longer absence than this starts the session again.

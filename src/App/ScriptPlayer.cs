@@ -62,7 +62,7 @@ namespace App
 
 		void Retry()
 		{
-			PageLoader.HandleTickAsync(Loader, null, EventArgs.Empty);
+			PageLoader.HandleRetry(Loader, null, EventArgs.Empty);
 		}
 
 		async Task<bool> ProcessElementAsync(XmlElement element)

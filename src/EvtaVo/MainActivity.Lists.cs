@@ -145,7 +145,7 @@ namespace EvtaVo
 			catch (Exception exception)
 			{
 				await PageLoader.ReportErrorAsync(this, exception);
-				PageLoader.HandleTickAsync(this, null, EventArgs.Empty);
+				PageLoader.HandleRetry(this, null, EventArgs.Empty);
 			}
 		}
 
