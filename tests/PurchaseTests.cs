@@ -139,7 +139,7 @@ namespace EvtaVo.Tests
             using var app = new AppRun().WithoutPrompts().Start();
             var loader = (IPageLoader)MainActivity.Instance;
 
-            MainActivity.Instance.RunOnUiThread(() => PageLoader.HandleUpdate(loader));
+            MainActivity.Instance.RunOnUiThread(() => PageLoader.EnterDeviceCode(loader));
             app.WaitFor("dialog: s9520");
             app.Run("enter 12", "press Ok");
             app.WaitFor("dialog: s9574 | s9599 | [s4329]");
@@ -147,9 +147,9 @@ namespace EvtaVo.Tests
 
             MainActivity.Instance.RunOnUiThread(() =>
             {
-                PageLoader.HandleUpdate(loader);
-                PageLoader.HandleReset(loader);
-                PageLoader.HandleRefresh(loader);
+                PageLoader.EnterDeviceCode(loader);
+                PageLoader.EnterNamedMessage(loader);
+                PageLoader.EnterValue(loader);
             });
             app.WaitFor("dialog: s9177");
             string quiet = app.Run("press Forgot Password", "press Ok", "press Forgot Password", "wait 500");

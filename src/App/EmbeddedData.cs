@@ -46,7 +46,7 @@ namespace App
             [3368] = 500, [3420] = 1000,
             // Prompts: rating throttle in days, delays, result with the pause flag present
             [3988] = -3, [3996] = 1500, [4044] = 0, [4088] = 1500,
-            // CheckPurchaseAsync delay; HandleUpdate's own error code (InvalidDeviceCode)
+            // CheckPurchaseAsync delay; EnterDeviceCode's own error code (InvalidDeviceCode)
             [4236] = 500, [4736] = 4,
             // OpenItemAsync: load modes for owned, credits and store
             [5004] = 1, [5048] = 2, [5100] = 3,

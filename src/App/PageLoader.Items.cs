@@ -26,7 +26,7 @@ namespace App
                 if (requestData.IsFree)
                 {
                     await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, requestData.Mode);
-                    await IsFileReadyAsync(client);
+                    await AskForValueAsync(client);
                     await client.LoadPage();
                     return;
                 }
@@ -37,7 +37,7 @@ namespace App
                 {
                     await ApiClient.ScheduleRetryAsync(CurrentSession, requestData.Id);
                     await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, requestData.Mode);
-                    await IsFileReadyAsync(client);
+                    await AskForValueAsync(client);
                     await client.LoadPage();
                     return;
                 }
@@ -46,7 +46,7 @@ namespace App
                 {
                     client.ShowMessage(StringResources.ReadString(10764));
                     await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5004));
-                    await IsFileReadyAsync(client);
+                    await AskForValueAsync(client);
                     await client.LoadPage();
                     return;
                 }
@@ -66,7 +66,7 @@ namespace App
                     {
                         await ApiClient.ScheduleRetryAsync(CurrentSession, requestData.Id);
                         await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5048));
-                        await IsFileReadyAsync(client);
+                        await AskForValueAsync(client);
                         await client.LoadPage();
                     }
                     return;
@@ -86,7 +86,7 @@ namespace App
                 if (choice == text && await BillingService.PurchaseProductAsync(requestData.ProductId))
                 {
                     await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5100));
-                    await IsFileReadyAsync(client);
+                    await AskForValueAsync(client);
                     await client.LoadPage();
                 }
             }

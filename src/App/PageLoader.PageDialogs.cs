@@ -9,7 +9,7 @@ namespace App {
 			// same count twice.
 			if (RetryCount == EmbeddedData.ReadInt32(5276)) {
 				RetryCount = EmbeddedData.ReadInt32(5280);
-				HandleUpdate(loader);
+				EnterDeviceCode(loader);
 				return;
 			}
 

@@ -8,7 +8,7 @@ namespace App
 		/// async void, so exceptions after the first await are not observed by the caller. This
 		/// handler has no try/catch, so a failing save or message escapes.
 		/// </summary>
-		public static async void HandleRefresh(IPageLoader client)
+		public static async void EnterValue(IPageLoader client)
 		{
 			string input = await client.ShowPasswordDialog(StringResources.ReadString(9177), StringResources.ReadString(9200));
 			// Empty or cancelled input ends the action silently: nothing is stored or sent and no
@@ -24,7 +24,7 @@ namespace App
 			await client.ShowMessage(StringResources.ReadString(9440), StringResources.ReadString(9465), StringResources.ReadString(4329), "", "");
 		}
 
-		public static async void HandleUpdate(IPageLoader client)
+		public static async void EnterDeviceCode(IPageLoader client)
 		{
 			string input = await client.ShowPasswordDialog(StringResources.ReadString(9520), StringResources.ReadString(9541));
 			if (string.IsNullOrEmpty(input))
@@ -57,7 +57,7 @@ namespace App
 			}
 		}
 
-		public static async void HandleReset(IPageLoader client)
+		public static async void EnterNamedMessage(IPageLoader client)
 		{
 			string input = await client.ShowPasswordDialog(StringResources.ReadString(7097), StringResources.ReadString(9664));
 			if (string.IsNullOrEmpty(input))

@@ -25,10 +25,10 @@ namespace App
             }
         }
 
-        private static async Task RefreshFileAsync(bool forceRefresh, IPageLoader client)
+        private static async Task AskForRatingAsync(bool forceRefresh, IPageLoader client)
         {
-            var cachePath = RatingFlagPath;
-            if (File.Exists(cachePath) && !forceRefresh)
+            var flagPath = RatingFlagPath;
+            if (File.Exists(flagPath) && !forceRefresh)
             {
                 return;
             }
@@ -51,13 +51,13 @@ namespace App
                 if (followUp == StringResources.ReadString(7097))
                 {
                     // Not awaited, so this method returns without waiting for it.
-                    HandleReset(client);
+                    EnterNamedMessage(client);
                 }
             }
             else if (answer == StringResources.ReadString(6890))
             {
                 // Only the file's existence is checked later; its content is never read here.
-                File.WriteAllText(cachePath, StringResources.ReadString(7112));
+                File.WriteAllText(flagPath, StringResources.ReadString(7112));
             }
             else
             {
@@ -67,19 +67,19 @@ namespace App
                 if (rating == StringResources.ReadString(7336))
                 {
                     client.OpenStorePage();
-                    File.WriteAllText(cachePath, StringResources.ReadString(7112));
+                    File.WriteAllText(flagPath, StringResources.ReadString(7112));
                 }
                 else if (rating == StringResources.ReadString(6890))
                 {
-                    File.WriteAllText(cachePath, StringResources.ReadString(7112));
+                    File.WriteAllText(flagPath, StringResources.ReadString(7112));
                 }
             }
         }
 
-        private static async Task<bool> IsFileReadyAsync(IPageLoader client)
+        private static async Task<bool> AskForValueAsync(IPageLoader client)
         {
-            var cachePath = PausePromptFlagPath;
-            if (File.Exists(cachePath))
+            var flagPath = ValuePromptFlagPath;
+            if (File.Exists(flagPath))
             {
                 // With the flag present no dialog is shown and the result comes from the embedded
                 // value alone.
@@ -89,22 +89,22 @@ namespace App
             var answer = await client.ShowMessage(StringResources.ReadString(7353), StringResources.ReadString(7376), StringResources.ReadString(6878), StringResources.ReadString(6885), StringResources.ReadString(6890));
             if (answer == StringResources.ReadString(6878))
             {
-                HandleRefresh(client);
+                EnterValue(client);
                 // True only for the first option; other answers return false and, without the
                 // flag, ask again next time.
                 return true;
             }
             else if (answer == StringResources.ReadString(6890))
             {
-                File.WriteAllText(cachePath, StringResources.ReadString(7112));
+                File.WriteAllText(flagPath, StringResources.ReadString(7112));
             }
             return false;
         }
 
-        private static async Task EnsureFileAsync(IPageLoader client)
+        private static async Task AskToRegisterDeviceAsync(IPageLoader client)
         {
-            var cachePath = StopPromptFlagPath;
-            if (File.Exists(cachePath))
+            var flagPath = DevicePromptFlagPath;
+            if (File.Exists(flagPath))
             {
                 return;
             }
@@ -113,11 +113,11 @@ namespace App
             if (answer == StringResources.ReadString(6878))
             {
                 // Not awaited; unanswered or other choices leave no flag, so the prompt repeats.
-                HandleUpdate(client);
+                EnterDeviceCode(client);
             }
             else if (answer == StringResources.ReadString(6890))
             {
-                File.WriteAllText(cachePath, StringResources.ReadString(7112));
+                File.WriteAllText(flagPath, StringResources.ReadString(7112));
             }
         }
     }

@@ -31,9 +31,9 @@ namespace App
 
         static string RatingFlagPath => Path.Combine(GetSpecialFolderPath(), "rating.flag");
 
-        static string PausePromptFlagPath => Path.Combine(GetSpecialFolderPath(), "pause-prompt.flag");
+        static string ValuePromptFlagPath => Path.Combine(GetSpecialFolderPath(), "pause-prompt.flag");
 
-        static string StopPromptFlagPath => Path.Combine(GetSpecialFolderPath(), "stop-prompt.flag");
+        static string DevicePromptFlagPath => Path.Combine(GetSpecialFolderPath(), "stop-prompt.flag");
 
         static string[] BuildChannels() => new string[0];
 

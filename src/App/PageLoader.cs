@@ -28,11 +28,11 @@ namespace App
                     CurrentSession = await DocumentRecord.LoadFromFileAsync();
                     await Task.Delay(1000);
                     // A missing record or one with an empty Description counts as no cloud
-                    // session: content is refreshed and downloaded instead of synced.
+                    // session: the rating and device prompts come instead of a sync.
                     if (CurrentSession == null || string.IsNullOrEmpty(CurrentSession.Description))
                     {
-                        await RefreshFileAsync(false, loader);
-                        _ = EnsureFileAsync(loader);
+                        await AskForRatingAsync(false, loader);
+                        _ = AskToRegisterDeviceAsync(loader);
                         return;
                     }
 
@@ -56,8 +56,8 @@ namespace App
                                 "It seems you canceled your payment, therefore you will not be able to use our Cloud Features!",
                                 "Ok", "", "");
                             CurrentSession = null;
-                            await RefreshFileAsync(false, loader);
-                            _ = EnsureFileAsync(loader);
+                            await AskForRatingAsync(false, loader);
+                            _ = AskToRegisterDeviceAsync(loader);
                             return;
                         }
 
