@@ -28,7 +28,7 @@ namespace App
             return PostAsync("init", new JObject());
         }
 
-        public static Task<ApiResponse> SendKeyedAsync(DocumentRecord session, string purchaseId, string purchaseToken, string productId)
+        public static Task<ApiResponse> SendPurchaseAsync(DocumentRecord session, string purchaseId, string purchaseToken, string productId)
         {
             return PostAsync("purchase", new JObject { ["Id"] = session?.Id, ["PurchaseId"] = purchaseId, ["Token"] = purchaseToken, ["ProductId"] = productId });
         }
@@ -46,7 +46,7 @@ namespace App
         /// <summary>
         /// Loads an item into the record as its selected item; mode tells how it was unlocked.
         /// </summary>
-        public static Task<ApiResponse> RetryFetchAsync(DocumentRecord session, int itemId, int mode)
+        public static Task<ApiResponse> SelectItemAsync(DocumentRecord session, int itemId, int mode)
         {
             return PostAsync("select", new JObject { ["Id"] = session.Id, ["ItemId"] = itemId, ["Mode"] = mode });
         }
@@ -54,7 +54,7 @@ namespace App
         /// <summary>
         /// Unlocks an item for the record; the server takes its price in credits.
         /// </summary>
-        public static Task<ApiResponse> ScheduleRetryAsync(DocumentRecord session, int itemId)
+        public static Task<ApiResponse> UnlockItemAsync(DocumentRecord session, int itemId)
         {
             return PostAsync("unlock", new JObject { ["Id"] = session.Id, ["ItemId"] = itemId });
         }

@@ -75,7 +75,7 @@ namespace App
 
                         // Every returned subscription is sent to the server, not just the
                         // requested one, and a single rejection makes the whole check false.
-                        ApiResponse response = await ApiClient.SendKeyedAsync(PageLoader.CurrentSession, purchase.Id, purchase.PurchaseToken, purchase.ProductId);
+                        ApiResponse response = await ApiClient.SendPurchaseAsync(PageLoader.CurrentSession, purchase.Id, purchase.PurchaseToken, purchase.ProductId);
                         if (!response.Success)
                         {
                             return false;
@@ -142,7 +142,7 @@ namespace App
 
                 // Success depends only on the server accepting the purchase; the store result
                 // alone is not enough.
-                ApiResponse response = await ApiClient.SendKeyedAsync(PageLoader.CurrentSession, purchase.Id, purchase.PurchaseToken, productId);
+                ApiResponse response = await ApiClient.SendPurchaseAsync(PageLoader.CurrentSession, purchase.Id, purchase.PurchaseToken, productId);
                 return response.Success;
             }
             finally

@@ -25,18 +25,18 @@ namespace App
 
                 if (requestData.IsFree)
                 {
-                    await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, requestData.Mode);
+                    await ApiClient.SelectItemAsync(CurrentSession, requestData.Id, requestData.Mode);
                     await AskForValueAsync(client);
                     await client.LoadPage();
                     return;
                 }
 
                 // A zero price is checked only after IsFree, so a free item skips
-                // ScheduleRetryAsync.
+                // UnlockItemAsync.
                 if (requestData.Price == 0)
                 {
-                    await ApiClient.ScheduleRetryAsync(CurrentSession, requestData.Id);
-                    await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, requestData.Mode);
+                    await ApiClient.UnlockItemAsync(CurrentSession, requestData.Id);
+                    await ApiClient.SelectItemAsync(CurrentSession, requestData.Id, requestData.Mode);
                     await AskForValueAsync(client);
                     await client.LoadPage();
                     return;
@@ -45,7 +45,7 @@ namespace App
                 if (await BillingService.IsProductPurchasedAsync(requestData.ProductId))
                 {
                     client.ShowMessage(StringResources.ReadString(10764));
-                    await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5004));
+                    await ApiClient.SelectItemAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5004));
                     await AskForValueAsync(client);
                     await client.LoadPage();
                     return;
@@ -64,8 +64,8 @@ namespace App
                     // returns with nothing loaded.
                     if (answer == StringResources.ReadString(10865))
                     {
-                        await ApiClient.ScheduleRetryAsync(CurrentSession, requestData.Id);
-                        await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5048));
+                        await ApiClient.UnlockItemAsync(CurrentSession, requestData.Id);
+                        await ApiClient.SelectItemAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5048));
                         await AskForValueAsync(client);
                         await client.LoadPage();
                     }
@@ -85,7 +85,7 @@ namespace App
                 // success.
                 if (choice == text && await BillingService.PurchaseProductAsync(requestData.ProductId))
                 {
-                    await ApiClient.RetryFetchAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5100));
+                    await ApiClient.SelectItemAsync(CurrentSession, requestData.Id, EmbeddedData.ReadInt32(5100));
                     await AskForValueAsync(client);
                     await client.LoadPage();
                 }
