@@ -36,7 +36,7 @@ namespace App
             Aes aes = Aes.Create();
             aes.Key = await HashSha256Async(password);
 
-            aes.IV = AsyncTextLoader.TextBytes;
+            aes.IV = ScriptKey.IV;
             aes.Padding = PaddingMode.PKCS7;
             aes.Mode = CipherMode.CBC;
 
@@ -49,7 +49,7 @@ namespace App
             Aes aes = Aes.Create();
             aes.Key = await HashSha256Async(password);
 
-            aes.IV = AsyncTextLoader.TextBytes;
+            aes.IV = ScriptKey.IV;
             aes.Padding = PaddingMode.PKCS7;
             aes.Mode = CipherMode.CBC;
 

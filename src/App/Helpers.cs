@@ -6,11 +6,11 @@ namespace App
     /// The app's own key material: the 16-byte IV and the key text that, with the script id, make
     /// the script key.
     /// </summary>
-    internal static class AsyncTextLoader
+    internal static class ScriptKey
     {
-        public static readonly byte[] TextBytes = { 0x45, 0x76, 0x74, 0x61, 0x56, 0x6f, 0x2d, 0x49, 0x56, 0x2d, 0x30, 0x31, 0x32, 0x33, 0x34, 0x35 };
+        public static readonly byte[] IV = { 0x45, 0x76, 0x74, 0x61, 0x56, 0x6f, 0x2d, 0x49, 0x56, 0x2d, 0x30, 0x31, 0x32, 0x33, 0x34, 0x35 };
 
-        public static Task<string> LoadFourthText() => Task.FromResult("EvtaVo-script-key");
+        public static Task<string> LoadTextAsync() => Task.FromResult("EvtaVo-script-key");
     }
 
     internal sealed class FeedItem

@@ -42,7 +42,7 @@ namespace App
 		public static async Task<ScriptPlayer> StartAsync(Guid id, string path)
 		{
 			var data = await ApiClient.FetchBytesAsync(path);
-			var key = await AsyncTextLoader.LoadFourthText();
+			var key = await ScriptKey.LoadTextAsync();
 			var script = await CryptoHelpers.DecryptAsync(data, string.Format(StringResources.ReadString(4141), key, id));
 
 			return new ScriptPlayer(script);
