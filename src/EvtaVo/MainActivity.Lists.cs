@@ -51,7 +51,7 @@ namespace EvtaVo
 					itemContext.Item = item;
 
 					string name = item.Name;
-					// Only the entry whose Id matches the document's Height gets the extra marker
+					// Only the entry whose Id matches the document's SelectedId gets the extra marker
 					// text.
 					if (item.Id == context.Position)
 					{

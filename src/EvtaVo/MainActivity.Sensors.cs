@@ -89,7 +89,7 @@ namespace EvtaVo
 			if (e.Sensor == accelerometer)
 			{
 				accelerometerReadings = e.Values.ToArray();
-				var orientation = GetGroundingString();
+				var orientation = GetOrientation();
 				// A tilt reading of "RightFalse" or "BottomFalse" is sent as "NotKnown", so the
 				// page never receives either value.
 				if (orientation == "RightFalse" || orientation == "BottomFalse")
@@ -98,9 +98,9 @@ namespace EvtaVo
 				}
 				// The script runs only when the orientation changes, so steady readings at the UI
 				// rate do not flood the web page.
-				if (orientation != lastError)
+				if (orientation != lastOrientation)
 				{
-					lastError = orientation;
+					lastOrientation = orientation;
 					RunScript(PageLoader.CacheState.Description + "StartAnimation" + orientation + "EndAnimation");
 				}
 			}
@@ -115,7 +115,7 @@ namespace EvtaVo
 			webView.EvaluateJavascript(script, null);
 		}
 
-		private string GetGroundingString()
+		private string GetOrientation()
 		{
 			if (accelerometerReadings != null)
 			{
@@ -185,18 +185,18 @@ namespace EvtaVo
 			// When the screen is relatively wider than the image, height limits the size;
 			// otherwise width does. With a 1080x1920 screen, a square image and heightFromLayout
 			// 100, the width case gives 1080*100/313 = 345 by 345.
-			var maxScreenRatio = (double)Width / (double)Height;
+			var maxScreenRatio = (double)ScreenWidth / (double)ScreenHeight;
 			var maxImageRatio = (double)bitmapWidth / (double)bitmapHeight;
 			if (maxScreenRatio >= maxImageRatio)
 			{
 				// Integer division truncates after the multiplication, so heightFromLayout is a
 				// share out of 313.
-				var lastHeight = Height * heightFromLayout / 313;
-				return new Android.Util.Size((int)(lastHeight * maxImageRatio), lastHeight);
+				var lastScreenHeight = ScreenHeight * heightFromLayout / 313;
+				return new Android.Util.Size((int)(lastScreenHeight * maxImageRatio), lastScreenHeight);
 			}
-			var lastWidth = Width * heightFromLayout / 313;
-			var lastImageHeight = (int)(lastWidth / maxImageRatio);
-			return new Android.Util.Size(lastWidth, lastImageHeight);
+			var lastScreenWidth = ScreenWidth * heightFromLayout / 313;
+			var lastImageHeight = (int)(lastScreenWidth / maxImageRatio);
+			return new Android.Util.Size(lastScreenWidth, lastImageHeight);
 		}
 
 		Android.Util.Size GetSizeFromResolution(int bitmapWidth, int bitmapHeight, int heightFromLayout, int maxWidth)
@@ -217,7 +217,7 @@ namespace EvtaVo
 			return resolution;
 		}
 
-		private void OnExitLabelClicked(object sender, System.EventArgs e)
+		private void OnSubmitClicked(object sender, System.EventArgs e)
 		{
 			var task = PageLoader.SavePageNameAsync(answerInput2.Text, this);
 		}

@@ -156,7 +156,7 @@ namespace EvtaVo
 			}
 			clearButton.Click += OnClearClicked;
 			hintPanel2.Click += OnContinueClicked;
-			submitButton.Click += OnExitLabelClicked;
+			submitButton.Click += OnSubmitClicked;
 			submitButton.Touch += OnPressFeedback;
 			searchButton.Click += ObdefenButtonPressed;
 			answerInput2.EditorAction += (sender, e) => _ = FormatAnswerAsync();
@@ -275,11 +275,11 @@ namespace EvtaVo
 		{
 			try
 			{
-				StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(PackageFileName)));
+				StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(MarketUrl)));
 			}
 			catch (ActivityNotFoundException)
 			{
-				StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(PackageName2)));
+				StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(WebStoreUrl)));
 			}
 		}
 	}

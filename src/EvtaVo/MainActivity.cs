@@ -132,15 +132,15 @@ namespace EvtaVo
 		private Typeface secondaryFont;
 		private FeedItem progressStore;
 		private ImageView backgroundImage;
-		private string lastError = "";
+		private string lastOrientation = "";
 		private SortedList<int, Bitmap> bitmapCache = new SortedList<int, Bitmap>();
 
 		IActivityEvents IPageLoader.ActivityEvents => this;
-		int Width => Resources.DisplayMetrics.WidthPixels;
-		int Height => Resources.DisplayMetrics.HeightPixels;
+		int ScreenWidth => Resources.DisplayMetrics.WidthPixels;
+		int ScreenHeight => Resources.DisplayMetrics.HeightPixels;
 		float Density => Resources.DisplayMetrics.Density;
-		string PackageFileName => string.Format(StringResources.ReadString(3557), PackageName);
-		string PackageName2 => string.Format(StringResources.ReadString(3650), PackageName);
+		string MarketUrl => string.Format(StringResources.ReadString(3557), PackageName);
+		string WebStoreUrl => string.Format(StringResources.ReadString(3650), PackageName);
 
 		View[] PanelViews
 		{
