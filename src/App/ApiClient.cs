@@ -28,7 +28,7 @@ namespace App
             return PostAsync("init", new JObject());
         }
 
-        public static Task<ApiResponse> SendPurchaseAsync(DocumentRecord session, string purchaseId, string purchaseToken, string productId)
+        public static Task<ApiResponse> SendKeyedAsync(DocumentRecord session, string purchaseId, string purchaseToken, string productId)
         {
             return PostAsync("purchase", new JObject { ["Id"] = session?.Id, ["PurchaseId"] = purchaseId, ["Token"] = purchaseToken, ["ProductId"] = productId });
         }

@@ -36,7 +36,7 @@ namespace App
 
                 // First throws on an empty list, which the null check does not catch.
                 InAppBillingProduct product = products.First();
-                return product.LocalizedPrice + StringResources.ReadString(12115) + product.CurrencyCode;
+                return PriceFormatter.Concat(product.LocalizedPrice, StringResources.ReadString(12115), product.CurrencyCode);
             }
             finally
             {
@@ -75,13 +75,13 @@ namespace App
 
                         // Every returned subscription is sent to the server, not just the
                         // requested one, and a single rejection makes the whole check false.
-                        ApiResponse response = await ApiClient.SendPurchaseAsync(PageLoader.CurrentSession, purchase.Id, purchase.PurchaseToken, purchase.ProductId);
+                        ApiResponse response = await ApiClient.SendKeyedAsync(PageLoader.CurrentSession, purchase.Id, purchase.PurchaseToken, purchase.ProductId);
                         if (!response.Success)
                         {
                             return false;
                         }
 
-                        if (purchase.ProductId == productId)
+                        if (StringEqualityOperator.AreEqual(purchase.ProductId, productId))
                         {
                             purchased = true;
                         }
@@ -127,7 +127,7 @@ namespace App
 
                     // Single throws if the product appears zero or more than once among earlier
                     // purchases.
-                    purchase = purchases.Single(p => p.ProductId == productId);
+                    purchase = purchases.Single(p => StringEqualityOperator.AreEqual(p.ProductId, productId));
                 }
 
                 if (string.IsNullOrEmpty(purchase.Id))
@@ -142,7 +142,7 @@ namespace App
 
                 // Success depends only on the server accepting the purchase; the store result
                 // alone is not enough.
-                ApiResponse response = await ApiClient.SendPurchaseAsync(PageLoader.CurrentSession, purchase.Id, purchase.PurchaseToken, productId);
+                ApiResponse response = await ApiClient.SendKeyedAsync(PageLoader.CurrentSession, purchase.Id, purchase.PurchaseToken, productId);
                 return response.Success;
             }
             finally

@@ -2,6 +2,21 @@ using System.Threading.Tasks;
 
 namespace App
 {
+    internal static class StringEqualityOperator
+    {
+        public static bool AreEqual(string a, string b) => a == b;
+    }
+
+    internal static class PriceFormatter
+    {
+        public static string Concat(string a, string b, string c) => a + b + c;
+    }
+
+    internal static class NullString
+    {
+        public static readonly string Value = null;
+    }
+
     /// <summary>
     /// The app's own key material: the 16-byte IV and the key text that, with the script id, make
     /// the script key.

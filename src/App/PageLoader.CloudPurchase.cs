@@ -10,7 +10,7 @@ namespace App
             try
             {
                 await Task.Delay(EmbeddedData.ReadInt32(4236));
-                await client.ShowMessage(StringResources.ReadString(7993), StringResources.ReadString(8036), StringResources.ReadString(4329), null, null);
+                await client.ShowMessage(StringResources.ReadString(7993), StringResources.ReadString(8036), StringResources.ReadString(4329), null, NullString.Value);
                 client.ShowBusy();
 
                 // Checked before pricing so an owner is unlocked without a second purchase.
@@ -27,10 +27,10 @@ namespace App
                 var result1 = await BillingService.GetProductPriceAsync(StringResources.ReadString(8184));
                 // Hidden before the confirm dialog so the busy state does not sit under it.
                 client.HideBusy();
-                var message = StringResources.ReadString(8230) + result1 + StringResources.ReadString(8251);
+                var message = PriceFormatter.Concat(StringResources.ReadString(8230), result1, StringResources.ReadString(8251));
                 var result2 = await client.ShowMessage(StringResources.ReadString(8254), StringResources.ReadString(8303), message, StringResources.ReadString(8398), "");
 
-                if (result2 == StringResources.ReadString(8398))
+                if (StringEqualityOperator.AreEqual(result2, StringResources.ReadString(8398)))
                 {
                     // If the dialog returns the 8398 choice, which is also its fourth argument,
                     // nothing is bought; the step is reset without awaiting ClearAsync.

@@ -95,11 +95,14 @@ namespace App {
 				if (pageIndex > PageHelpers.FreePageCount && PageHelpers.ShowUpgrade) {
 					string upgradeAnswer = await loader.ShowMessage(
 						StringResources.ReadString(11744),
-						StringResources.ReadString(11767) + PageHelpers.PriceText + StringResources.ReadString(11854),
+						PriceFormatter.Concat(
+							StringResources.ReadString(11767),
+							PageHelpers.PriceText,
+							StringResources.ReadString(11854)),
 						StringResources.ReadString(11695),
 						previousButton,
-						null);
-					if (upgradeAnswer == StringResources.ReadString(11706)) {
+						NullString.Value);
+					if (StringEqualityOperator.AreEqual(upgradeAnswer, StringResources.ReadString(11706))) {
 						// The previous page is loaded without awaiting; its errors are reported
 						// inside that call.
 						_ = LoadPageAsync(loader, pageIndex - EmbeddedData.ReadInt32(5432));
