@@ -93,7 +93,7 @@ namespace App
             catch (Exception ex)
             {
                 // The report task is not awaited, so HideBusy runs without waiting for the report.
-                Task reportTask = ReportErrorAsync(client, ex);
+                _ = ReportErrorAsync(client, ex);
             }
             finally
             {

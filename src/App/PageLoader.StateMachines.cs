@@ -42,7 +42,7 @@ namespace App
                             properties = new System.Collections.Generic.Dictionary<string, string>();
                             properties.Add(StringResources.ReadString(272), PageLoader.CurrentSession.Id.ToString());
                             properties.Add(StringResources.ReadString(6770), Failure.Message);
-                            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(StringResources.ReadString(11857), (System.Collections.Generic.IDictionary<string, string>)properties);
+                            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(StringResources.ReadString(11857), properties);
                         }
                         catch
                         {
@@ -62,9 +62,7 @@ namespace App
                             // The state is stored before AwaitUnsafeOnCompleted, because the
                             // continuation may run MoveNext again at once and has to find the
                             // saved awaiter and state.
-                            int nextState = EmbeddedData.ReadInt32(5476);
-                            currentState = nextState;
-                            State = nextState;
+                            currentState = State = EmbeddedData.ReadInt32(5476);
                             awaiter = pendingAwaiter;
                             // The struct is passed by ref so the builder can box this state
                             // machine and resume it later.
@@ -78,11 +76,9 @@ namespace App
                         // The field is cleared after copying so the finished awaiter is not kept
                         // alive by the machine.
                         awaiter = default;
-                        int resumedState = EmbeddedData.ReadInt32(5480);
-                        currentState = resumedState;
-                        State = resumedState;
+                        currentState = State = EmbeddedData.ReadInt32(5480);
                     }
-                    string response = pendingAwaiter.GetResult();
+                    pendingAwaiter.GetResult();
                 }
                 catch (System.Exception exception)
                 {

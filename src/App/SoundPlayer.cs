@@ -109,7 +109,7 @@ namespace App
         private static void SetVolume(MediaPlayer mediaPlayer, float volume)
         {
             if (mediaPlayer != null)
-                mediaPlayer?.SetVolume(volume, volume);
+                mediaPlayer.SetVolume(volume, volume);
         }
 
         /// <summary>

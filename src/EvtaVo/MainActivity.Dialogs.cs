@@ -107,7 +107,7 @@ namespace EvtaVo
 			// Starting at 0.01 rather than 0 lets FadeOutAsync tell that the header has been
 			// shown.
 			headerLayout.Alpha = 0.01F;
-			var viewPropertyAnimator = headerLayout.Animate()
+			headerLayout.Animate()
 				.Alpha(1)
 				.SetDuration(300);
 			await Task.Delay(50);
@@ -119,7 +119,7 @@ namespace EvtaVo
 			if (headerLayout.Alpha > 0.01F)
 			{
 				headerLayout.Alpha = 1;
-				var viewPropertyAnimator = headerLayout.Animate()
+				headerLayout.Animate()
 					.Alpha(0)
 					.SetDuration(300);
 				await Task.Delay(50);
@@ -137,8 +137,7 @@ namespace EvtaVo
 			// An empty query only hides the panel and the keyboard.
 			if (!string.IsNullOrEmpty(queryInput.Text))
 			{
-				bool isPro = true;
-				Task saveTask = PageLoader.SaveAsync(this, queryInput.Text, isPro);
+				_ = PageLoader.SaveAsync(this, queryInput.Text, isPro: true);
 			}
 		}
 	}

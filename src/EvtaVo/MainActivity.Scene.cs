@@ -91,7 +91,7 @@ namespace EvtaVo
             messageRow = (ViewGroup)LayoutInflater.Inflate(Resource.Layout.label_layout, contentPanel2, false);
             TextView labelView = FindViewByTag<TextView>(messageRow, "label_textView");
             labelView.Typeface = secondaryFont;
-            labelView.SetTextColor(speaker == "" ? Color.Argb(255, 255, 255, 255) : Color.Argb(255, 126, 126, 126));
+            labelView.SetTextColor(speaker == "" ? Color.White : Color.Argb(255, 126, 126, 126));
             contentPanel2.AddView(messageRow);
             ScrollToBottom();
         }
@@ -105,9 +105,7 @@ namespace EvtaVo
 
         void IActivityEvents.Finish()
         {
-            Button[] keyboard = new Button[1];
-            keyboard[0] = clearButton;
-            SetButtons(keyboard);
+            SetButtons(new Button[] { clearButton });
         }
 
         void IActivityEvents.ShowChoices(IEnumerable<string> options, Action<string> selected)
@@ -164,7 +162,7 @@ namespace EvtaVo
             answerInput.Text = "";
             // The task is not awaited, so the handler returns at once and any failure in the
             // submit is not observed here.
-            Task submitTask = FormatAnswerAsync();
+            _ = FormatAnswerAsync();
         }
 
         void OnPressFeedback(object sender, View.TouchEventArgs e)

@@ -22,10 +22,10 @@ namespace EvtaVo
 			isPaused = false;
 			// The stop task is not awaited, so the play request can start before the stop
 			// finishes.
-			var stopTask = SoundPlayer.StopPlayerAsync();
+			_ = SoundPlayer.StopPlayerAsync();
 			if (PageLoader.CacheState != null)
 			{
-				var playTask = SoundPlayer.PlayAsync(PageLoader.CacheState.Title, EmbeddedData.ReadInt32(2300) != 0, EmbeddedData.ReadSingle(2304));
+				_ = SoundPlayer.PlayAsync(PageLoader.CacheState.Title, EmbeddedData.ReadInt32(2300) != 0, EmbeddedData.ReadSingle(2304));
 			}
 		}
 
@@ -47,11 +47,11 @@ namespace EvtaVo
 				{
 					if (accelerometer != null)
 					{
-						var sensorStatus = sensorManager.RegisterListener(this, accelerometer, SensorDelay.Ui);
+						sensorManager.RegisterListener(this, accelerometer, SensorDelay.Ui);
 					}
 					if (magnetometer != null)
 					{
-						var sensorStatus = sensorManager.RegisterListener(this, magnetometer, SensorDelay.Ui);
+						sensorManager.RegisterListener(this, magnetometer, SensorDelay.Ui);
 					}
 					// The flag is set even when neither sensor exists, so a later call never
 					// registers twice.
@@ -219,7 +219,7 @@ namespace EvtaVo
 
 		private void OnSubmitClicked(object sender, System.EventArgs e)
 		{
-			var task = PageLoader.SavePageNameAsync(answerInput2.Text, this);
+			_ = PageLoader.SavePageNameAsync(answerInput2.Text, this);
 		}
 	}
 }

@@ -316,7 +316,7 @@ namespace EvtaVo
 		{
 			// The task is not awaited, so the reset runs on without blocking the caller and its
 			// exceptions are not observed here.
-			Task resetTask = ClearTextAsync();
+			_ = ClearTextAsync();
 		}
 
 		private void ShowVersionText()
