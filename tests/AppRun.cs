@@ -36,7 +36,7 @@ namespace EvtaVo.Tests
             ConsoleHost.Output = output;
             InAppBillingImplementation.Reset();
             PageLoader.CurrentSession = null;
-            PageLoader.CacheState = null;
+            PageLoader.SessionExport = null;
             PageLoader.RetryCount = 0;
             PageLoader.LastShownUtc = default;
             PageLoader.PausedUtc = null;

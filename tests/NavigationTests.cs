@@ -91,7 +91,7 @@ namespace EvtaVo.Tests
         public void TiltRunsTheWebScriptOnlyOnAChange()
         {
             using AppRun app = StartWithExport();
-            string prefix = "web: " + PageLoader.CacheState.Description + "StartAnimation";
+            string prefix = "web: " + PageLoader.SessionExport.Description + "StartAnimation";
 
             string tilts = app.Run("tilt 9 0 0", "tilt -9 0 0", "tilt -8 1 0", "tilt 0 9 0", "tilt 0 0 -9", "tilt 0 0 9", "tilt 0 -9 0");
 
@@ -103,7 +103,7 @@ namespace EvtaVo.Tests
         public void ContinueOnTheHintPageShowsTheGameButtonsAndPlaysTheMusic()
         {
             using AppRun app = StartWithExport();
-            Assert.Equal(1, app.Server.MediaRequests[PageLoader.CacheState.Title]);
+            Assert.Equal(1, app.Server.MediaRequests[PageLoader.SessionExport.Title]);
             app.Run("tap More");
             app.WaitFor("shown: menuPanelBottom");
             app.Run("tap Solver");
@@ -114,7 +114,7 @@ namespace EvtaVo.Tests
             app.Run("tap hintPanel2");
 
             app.WaitFor("sound: start");
-            Assert.Equal(1, app.Server.MediaRequests[PageLoader.CacheState.Title]);
+            Assert.Equal(1, app.Server.MediaRequests[PageLoader.SessionExport.Title]);
             Assert.Contains("footer: [Back]\n", app.Run("screen"));
         }
 

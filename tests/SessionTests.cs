@@ -81,7 +81,7 @@ namespace EvtaVo.Tests
             var saved = JsonConvert.DeserializeObject<DocumentRecord>(File.ReadAllText(Path.Combine(app.Files, "record.json")));
             Assert.Equal("ada_99", saved.Description);
             Assert.Equal("ada_99", app.Server.Records[saved.Id].Description);
-            Assert.NotNull(PageLoader.CacheState.Title);
+            Assert.NotNull(PageLoader.SessionExport.Title);
         }
 
         [Fact]

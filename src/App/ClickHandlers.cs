@@ -30,7 +30,7 @@ namespace App
     internal sealed class LevelClickHandler
     {
         public CaptureContext SharedContext;
-        public int Mode;
+        public int Level;
 
         public void OnLoadRequested(object sender, EventArgs e)
         {
@@ -49,7 +49,7 @@ namespace App
             {
                 await owner.OpenPageAsync(PageMode.Image, false);
                 Guid id = PageLoader.CurrentSession.Id;
-                ScriptPlayer player = await ScriptPlayer.StartAsync(id, "scripts/" + SharedContext.Position + "/" + Mode + "?id=" + id);
+                ScriptPlayer player = await ScriptPlayer.StartAsync(id, "scripts/" + SharedContext.Position + "/" + Level + "?id=" + id);
                 await player.RunAsync();
             }
             catch (Exception exception)

@@ -42,7 +42,7 @@ namespace App
             [2560] = 300, [2588] = 0, [2592] = 1, [2616] = 1,
             // ScriptPlayer.SpeakAsync: first prefix length, delay, step
             [2676] = 1, [2680] = 20, [2692] = 1,
-            // SavePageNameAsync: delay before HideBusy, delay before a new attempt
+            // SaveAccountNameAsync: delay before HideBusy, delay before a new attempt
             [3368] = 500, [3420] = 1000,
             // Prompts: rating throttle in days, delays, result with the pause flag present
             [3988] = -3, [3996] = 1500, [4044] = 0, [4088] = 1500,

@@ -10,9 +10,9 @@ namespace App
         /// Loops until a save and export finish, with no retry limit. Every exception is caught, so
         /// the method only returns after success or the early refusal.
         /// </summary>
-        internal static async Task SavePageNameAsync(string pageName, IPageLoader source)
+        internal static async Task SaveAccountNameAsync(string accountName, IPageLoader source)
         {
-            if (ContainsReservedChar(pageName))
+            if (ContainsReservedChar(accountName))
             {
                 source.ShowMessage(StringResources.ReadString(5426));
                 return;
@@ -29,16 +29,16 @@ namespace App
                     if (CurrentSession == null)
                     {
                         DocumentRecord entry = await DocumentRecord.LoadFromStoreAsync();
-                        entry.Description = pageName;
+                        entry.Description = accountName;
                         await entry.SaveAsync();
                         CurrentSession = entry;
                     }
                     else
                     {
-                        CurrentSession.Description = pageName;
+                        CurrentSession.Description = accountName;
                         await CurrentSession.SaveAsync();
                     }
-                    CacheState = await ExportRecord.LoadRecordAsync(CurrentSession);
+                    SessionExport = await ExportRecord.LoadRecordAsync(CurrentSession);
                     await Task.Delay(EmbeddedData.ReadInt32(3368));
                     source.HideBusy();
                     // ClearAsync is not awaited, so the method returns without waiting for it.

@@ -10,7 +10,7 @@ namespace App
     {
         public static DocumentRecord CurrentSession;
 
-        public static ExportRecord CacheState;
+        public static ExportRecord SessionExport;
 
         public static PageMode Phase;
 
@@ -49,7 +49,7 @@ namespace App
             }
         }
 
-        internal static void MarkRefreshed()
+        internal static void MarkPaused()
         {
             PausedUtc = DateTime.UtcNow;
             SoundPlayer.PausePlayback();
@@ -68,7 +68,7 @@ namespace App
         /// <summary>
         /// The query typed on the search row is the player's name that scripts fill in.
         /// </summary>
-        internal static async Task SaveAsync(IPageLoader loader, string playerName, bool isPro)
+        internal static async Task SavePlayerNameAsync(IPageLoader loader, string playerName, bool isPro)
         {
             try
             {

@@ -137,7 +137,7 @@ namespace EvtaVo
 			// An empty query only hides the panel and the keyboard.
 			if (!string.IsNullOrEmpty(queryInput.Text))
 			{
-				_ = PageLoader.SaveAsync(this, queryInput.Text, isPro: true);
+				_ = PageLoader.SavePlayerNameAsync(this, queryInput.Text, isPro: true);
 			}
 		}
 	}

@@ -88,7 +88,7 @@ namespace EvtaVo
 				{
 					LevelClickHandler levelHandler = new LevelClickHandler();
 					levelHandler.SharedContext = context;
-					levelHandler.Mode = level;
+					levelHandler.Level = level;
 
 					// A new row is started only when column is back at zero, so rowLayout is never
 					// null when a tile is added to it.

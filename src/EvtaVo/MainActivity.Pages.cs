@@ -35,72 +35,72 @@ namespace EvtaVo
                 {
                     case PageMode.Menu:
                         ClearState();
-                        separatorView = menuLayout;
+                        visiblePanel = menuLayout;
                         break;
                     case PageMode.MenuTop:
                         // RunLoadTask is not awaited, unlike the preparation calls of the other
                         // pages, so the page can appear before it finishes.
                         RunLoadTask();
-                        separatorView = menuPanelTop;
+                        visiblePanel = menuPanelTop;
                         break;
                     case PageMode.MenuMiddle:
                         await RenderLists();
                         buttons = new Button[] { clearButton, backButton };
-                        separatorView = menuPanelMiddle;
+                        visiblePanel = menuPanelMiddle;
                         break;
                     case PageMode.MenuBottom:
                         await ClearInputAsync();
                         buttons = KeyButtons;
-                        separatorView = menuPanelBottom;
+                        visiblePanel = menuPanelBottom;
                         break;
                     case PageMode.Image:
                         ClearContent();
-                        separatorView = imageHolder;
+                        visiblePanel = imageHolder;
                         break;
                     case PageMode.Solver:
                         buttons = new Button[] { hintButton };
-                        separatorView = solverPanel;
+                        visiblePanel = solverPanel;
                         break;
                     case PageMode.Content:
                         ShowVersionText();
                         buttons = new Button[] { hintButton, clearButton, nextButton };
-                        separatorView = contentPanel;
+                        visiblePanel = contentPanel;
                         break;
                     case PageMode.Result:
                         await ShowHintAsync();
                         buttons = new Button[] { backButton };
-                        separatorView = resultPanel;
+                        visiblePanel = resultPanel;
                         break;
                     case PageMode.Hint:
                         buttons = new Button[] { backButton };
-                        separatorView = hintPanel2;
+                        visiblePanel = hintPanel2;
                         break;
                     case PageMode.Main:
                         ResetInputs();
                         buttons = new Button[] { backButton };
-                        separatorView = mainScrollView;
+                        visiblePanel = mainScrollView;
                         break;
                     case PageMode.Keypad:
                         await SaveProgressAsync();
                         buttons = new Button[] { backButton };
-                        separatorView = keypadPanel;
+                        visiblePanel = keypadPanel;
                         break;
                     case PageMode.Rules:
                         ReleaseResources();
                         buttons = new Button[] { backButton };
-                        separatorView = rulesPanel;
+                        visiblePanel = rulesPanel;
                         break;
                     case PageMode.Letters:
                         await LoadPage();
                         buttons = new Button[] { backButton };
-                        separatorView = letterPanel;
+                        visiblePanel = letterPanel;
                         break;
                     case PageMode.Board:
                         await ResetBoardAsync();
-                        separatorView = boardPanel;
+                        visiblePanel = boardPanel;
                         break;
                     default:
-                        separatorView = null;
+                        visiblePanel = null;
                         break;
                 }
                 // Phase is set only after the page's preparation has finished, so awaited
@@ -112,10 +112,10 @@ namespace EvtaVo
                 for (var i = 0; i < allViews.Length; i++)
                 {
                     var view = allViews[i];
-                    // Every view in AllViews other than separatorView is set Invisible, not Gone,
+                    // Every view in PanelViews other than visiblePanel is set Invisible, not Gone,
                     // so hidden panels keep their layout space. If mode hits the default branch,
-                    // separatorView is null and no panel stays visible.
-                    view.Visibility = (view == separatorView ? ViewStates.Visible : ViewStates.Invisible);
+                    // visiblePanel is null and no panel stays visible.
+                    view.Visibility = (view == visiblePanel ? ViewStates.Visible : ViewStates.Invisible);
                 }
                 SetButtons(buttons);
                 if (!skipLoad)

@@ -23,9 +23,9 @@ namespace EvtaVo
 			// The stop task is not awaited, so the play request can start before the stop
 			// finishes.
 			_ = SoundPlayer.StopPlayerAsync();
-			if (PageLoader.CacheState != null)
+			if (PageLoader.SessionExport != null)
 			{
-				_ = SoundPlayer.PlayAsync(PageLoader.CacheState.Title, EmbeddedData.ReadInt32(2300) != 0, EmbeddedData.ReadSingle(2304));
+				_ = SoundPlayer.PlayAsync(PageLoader.SessionExport.Title, EmbeddedData.ReadInt32(2300) != 0, EmbeddedData.ReadSingle(2304));
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace EvtaVo
 		{
 			// Sensor events are ignored while no page description is loaded, because the script is
 			// built by prefixing that description.
-			var description = PageLoader.CacheState?.Description;
+			var description = PageLoader.SessionExport?.Description;
 			if (string.IsNullOrEmpty(description))
 				return;
 
@@ -101,7 +101,7 @@ namespace EvtaVo
 				if (orientation != lastOrientation)
 				{
 					lastOrientation = orientation;
-					RunScript(PageLoader.CacheState.Description + "StartAnimation" + orientation + "EndAnimation");
+					RunScript(PageLoader.SessionExport.Description + "StartAnimation" + orientation + "EndAnimation");
 				}
 			}
 			if (e.Sensor == magnetometer)
@@ -219,7 +219,7 @@ namespace EvtaVo
 
 		private void OnSubmitClicked(object sender, System.EventArgs e)
 		{
-			_ = PageLoader.SavePageNameAsync(answerInput2.Text, this);
+			_ = PageLoader.SaveAccountNameAsync(answerInput2.Text, this);
 		}
 	}
 }

@@ -43,7 +43,7 @@ namespace EvtaVo
 		private ViewGroup letterPanel;
 		private ViewGroup boardPanel;
 		private ViewGroup keypadPanel;
-		private View separatorView;
+		private View visiblePanel;
 		private EditText answerInput2;
 		private TextView titleText;
 		private EditText answerInput;
@@ -299,7 +299,7 @@ namespace EvtaVo
 		protected override void OnPause()
 		{
 			base.OnPause();
-			PageLoader.MarkRefreshed();
+			PageLoader.MarkPaused();
 		}
 
 		protected override void OnResume()
