@@ -64,30 +64,30 @@ namespace EvtaVo
 		{
 			var tcs = new TaskCompletionSource<string>();
 
-			var dlg = new AlertDialog.Builder(this)
+			var builder = new AlertDialog.Builder(this)
 					.SetTitle(title);
 
 			if (!string.IsNullOrEmpty(message))
 			{
-				dlg.SetMessage(message);
+				builder.SetMessage(message);
 			}
 			if (!string.IsNullOrEmpty(okButton))
 			{
-				dlg.SetPositiveButton(okButton, (s, e) =>
+				builder.SetPositiveButton(okButton, (s, e) =>
 				{
 					tcs.SetResult(okButton);
 				});
 			}
 			if (!string.IsNullOrEmpty(neutralButton))
 			{
-				dlg.SetNeutralButton(neutralButton, (s, e) =>
+				builder.SetNeutralButton(neutralButton, (s, e) =>
 				{
 					tcs.SetResult(neutralButton);
 				});
 			}
 			if (!string.IsNullOrEmpty(cancelButton))
 			{
-				dlg.SetNegativeButton(cancelButton, (s, e) =>
+				builder.SetNegativeButton(cancelButton, (s, e) =>
 				{
 					tcs.SetResult(cancelButton);
 				});
@@ -95,9 +95,9 @@ namespace EvtaVo
 
 			// With no button set, the dialog cannot be closed and the returned task never
 			// completes.
-			dlg.SetCancelable(false);
+			builder.SetCancelable(false);
 
-			this.RunOnUiThread(() => dlg.Show());
+			this.RunOnUiThread(() => builder.Show());
 
 			return await tcs.Task;
 		}
